@@ -188,7 +188,7 @@ namespace Virtual_SmartGripper_AddIn
                         }
 
                         // Add Smartcomponent "SC_SmartGripper".
-                        SmartComponent newSmartComponentVirtualSmartGripper = activeStation.GraphicComponents.AddLibraryComponent(contentDirPath + Constants.STR_SUBPATH_LibComponents + "SC_SmartGripper.rslib");
+                        SmartComponent newSmartComponentVirtualSmartGripper = activeStation.GraphicComponents.AddLibraryComponent(contentDirPath + Constants.STR_SUBPATH_LibComponents + "SC_SmartGripper.rslib") as SmartComponent;
                   
                         // No name is set if loading fails, and only a status message is logged.
                         if (newSmartComponentVirtualSmartGripper == null)
