@@ -36,6 +36,12 @@ namespace ABB.Robotics.RobotStudio.Environment
             lock (defined) defined[id] = this;
         }
 
+        /// <summary>The host drops the button's definition.</summary>
+        public void Undefine()
+        {
+            lock (defined) if (FromID(Id) == this) defined.Remove(Id);
+        }
+
         public static CommandBarButton FromID(string id)
         {
             lock (defined) return defined.TryGetValue(id, out CommandBarButton b) ? b : null;
