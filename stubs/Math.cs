@@ -20,7 +20,6 @@ namespace ABB.Robotics.Math
         public static Vector3 operator *(Vector3 a, double f) => new Vector3(a.x * f, a.y * f, a.z * f);
 
         internal double this[int i] => i == 0 ? x : i == 1 ? y : z;
-        public override string ToString() => $"({x:0.####}, {y:0.####}, {z:0.####})";
     }
 
     /// <summary>Affine pose, row major; new Matrix4() is the zero matrix.</summary>

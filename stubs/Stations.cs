@@ -11,7 +11,7 @@ using RobotStudio.API.Internal;
 
 namespace ABB.Robotics.RobotStudio.Stations
 {
-    public enum PhysicsMotionControl { Uncontrolled, Kinematic }
+    public enum PhysicsMotionControl { Uncontrolled }
     public enum SimulationState { Stopped, Starting, Running, Stopping }
     public enum SimulationActorState { Ignored, Ready }
     public enum CollisionType { None, Collision }
@@ -199,8 +199,8 @@ namespace ABB.Robotics.RobotStudio.Stations
 
         public void Remove(GraphicComponent gc) => Remove(gc, false);
 
-        /// <summary>Takes the component out; attachments in or to it end and it keeps its place in the world.</summary>
-        public void Remove(GraphicComponent gc, bool keepInLibrary)
+        /// <summary>Takes the component out; attachments in or to it end and it keeps its place in the world. The flag is not used by the stand-in.</summary>
+        public void Remove(GraphicComponent gc, bool flag)
         {
             if (gc.Parent != owner) return;
             Matrix4 global = gc.Global;
@@ -429,7 +429,6 @@ namespace ABB.Robotics.RobotStudio.Stations
         public GraphicComponentCollection GraphicComponents { get; }
         public ConnectionCollection Connections { get; } = new ConnectionCollection();
         public IEnumerable<Attachment> Attachments { get { lock (attachments) return attachments.ToArray(); } }
-        public IEnumerable<RsIrc5Controller> Irc5Controllers => Children.OfType<RsIrc5Controller>();
         public GfxNode Gfx => new GfxNode(GfxRenderFlags.None, null, Matrix4.Identity);
 
         /// <summary>Puts a running controller into the station.</summary>
