@@ -13,18 +13,6 @@ namespace SmartGripper.Tests
         private static Part Box(string name, double x0, double y0, double z0, double x1, double y1, double z1) =>
             new Part { Name = name, Box = new BoundingBox(new Vector3(x0, y0, z0), new Vector3(x1, y1, z1)) };
 
-        private static void StepUntil(System.Func<bool> done, int maxSteps = 200)
-        {
-            for (int i = 0; i < maxSteps && !OnMain(done); i++) Simulator.Step();
-            Assert.True(OnMain(done), "not reached within " + maxSteps + " steps");
-        }
-
-        private static void Command(SmartComponent g, int command)
-        {
-            Signal(g, "gi_hand_CmdGripper", 0);
-            Signal(g, "gi_hand_CmdGripper", command);
-        }
-
         private static bool Attached(Station station, GraphicComponent child, string parent) =>
             station.Attachments.Any(a => a.AttachmentChild == child && a.AttachmentParent.Name == parent);
 

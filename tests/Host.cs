@@ -65,6 +65,20 @@ namespace SmartGripper.Tests
             return result;
         }
 
+        /// <summary>Steps the simulation until the condition holds, up to the bound.</summary>
+        public static void StepUntil(Func<bool> done, int maxSteps = 200)
+        {
+            for (int i = 0; i < maxSteps && !OnMain(done); i++) Simulator.Step();
+            Assert.True(OnMain(done), "not reached within " + maxSteps + " steps");
+        }
+
+        /// <summary>A new gripper command (after NoAct, so that the same command counts again).</summary>
+        public static void Command(SmartComponent g, int command)
+        {
+            Signal(g, "gi_hand_CmdGripper", 0);
+            Signal(g, "gi_hand_CmdGripper", command);
+        }
+
         public static void Signal(SmartComponent g, string name, int value) => RobotStudioAPI.RunOnMainThread(() => g.IOSignals[name].Value = value);
         public static void Property(SmartComponent g, string name, object value) => RobotStudioAPI.RunOnMainThread(() => g.Properties[name].Value = value);
         public static int SignalOf(SmartComponent g, string name) => Convert.ToInt32(g.IOSignals[name].Value);

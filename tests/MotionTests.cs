@@ -9,18 +9,6 @@ namespace SmartGripper.Tests
     /// <summary>Jobs 4 to 8: model, finger version, hiding, commands and motion, simulation and idle emulator.</summary>
     public class MotionTests
     {
-        private static void StepUntil(System.Func<bool> done, int maxSteps = 200)
-        {
-            for (int i = 0; i < maxSteps && !OnMain(done); i++) Simulator.Step();
-            Assert.True(OnMain(done), "not reached within " + maxSteps + " steps");
-        }
-
-        private static void Command(SmartComponent g, int command)
-        {
-            Signal(g, "gi_hand_CmdGripper", 0);
-            Signal(g, "gi_hand_CmdGripper", command);
-        }
-
         [Fact]
         public void Model_PropertyAndSignalShowTheChosenMechanism()
         {

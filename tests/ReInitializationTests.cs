@@ -10,12 +10,6 @@ namespace SmartGripper.Tests
     /// <summary>Job 12: save, undo/redo and re-initialization of a linked gripper.</summary>
     public class ReInitializationTests
     {
-        private static void Command(SmartComponent g, int command)
-        {
-            Signal(g, "gi_hand_CmdGripper", 0);
-            Signal(g, "gi_hand_CmdGripper", command);
-        }
-
         [Fact]
         public void Save_PausesTheIdleEmulatorUntilItEnds()
         {
