@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using ABB.Robotics.RobotStudio.Stations;
@@ -164,21 +165,27 @@ namespace SmartGripper.Tests
             Simulator.Stop();
             Assert.Equal(SimulationActorState.Ignored, codeBehind.QuerySimulationState(g));
 
-            // Without a simulation the idle emulator moves the fingers in real time.
+            // Without a simulation the idle emulator takes over (speed back to 0) and moves the
+            // fingers in real time. Emulating just during simulation pauses it, even when set during
+            // one of its steps (here from the step's own joint change): the move waits for the next
+            // simulation.
+            WaitUntil(() => SignalOf(g, "go_hand_ActualSpeed") == 0);
+            Mechanism m = Mechanisms(g)[0];
+            EventHandler pause = (s, e) => { if (m.GetJointValues()[0] < 0.02) g.IOSignals["di_EmulateJustDuringSim"].Value = 1; };
+            m.JointValuesChanged += pause;
             Command(g, 2);
-            WaitUntil(() => FingerPosition(g) == 0);
-
-            // Emulating just during simulation: a command waits for the next simulation.
-            Signal(g, "di_EmulateJustDuringSim", 1);
-            Command(g, 1);
+            WaitUntil(() => SignalOf(g, "di_EmulateJustDuringSim") == 1);
+            double paused = OnMain(() => FingerPosition(g));
+            Assert.InRange(paused, 0.0001, 0.02);
             System.Threading.Thread.Sleep(300);
-            Assert.Equal(0, FingerPosition(g));
+            Assert.Equal(paused, OnMain(() => FingerPosition(g)));
+            m.JointValuesChanged -= pause;
             Simulator.Start();
-            StepUntil(() => FingerPosition(g) == 0.025);
+            StepUntil(() => FingerPosition(g) == 0);
             Simulator.Stop();
             Signal(g, "di_EmulateJustDuringSim", 0);
-            Command(g, 2);
-            WaitUntil(() => FingerPosition(g) == 0);
+            Command(g, 1);
+            WaitUntil(() => FingerPosition(g) == 0.025);
         }
     }
 }

@@ -2035,7 +2035,10 @@ namespace SC_SmartGripper
         private static void StopSimulationEmulator(SmartComponent scParent)
         {
             // Without "LOT" the emulator tick returns early, which pauses emulation.
-            scParent.StateCache.Remove("LOT");
+            lock (scParent.StateCache)
+            {
+                scParent.StateCache.Remove("LOT");
+            }
         }
 
         /// <summary>
@@ -2998,8 +3001,16 @@ namespace SC_SmartGripper
                 OnTimeStep_ExecutionHandling(scParent, d_time_passedDiff);
             }
 
-            // Set time of creation in milliseconds
-            scParent.StateCache["LOT"] = i_time_actTime;
+            // Set time of creation in milliseconds, unless "LOT" was removed during this tick:
+            // the emulator stays paused and the timer is not restarted.
+            lock (scParent.StateCache)
+            {
+                if (!scParent.StateCache.ContainsKey("LOT"))
+                {
+                    return;
+                }
+                scParent.StateCache["LOT"] = i_time_actTime;
+            }
 
             // Restart the timer while not saving and not during simulation
             if (Amount_SavingStarted == 0 && !scParent.StateCache.ContainsKey("DuringSimulation") && scParent.StateCache.ContainsKey("SimEmulRestartEnabled"))
