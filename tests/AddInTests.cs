@@ -28,6 +28,14 @@ namespace SmartGripper.Tests
             host.Button.Undefine();
             Virtual_SmartGripper_AddIn.SmartGripperAddIn.AddinMain();
             Assert.True(Logged("Failed to get button from ID: " + ButtonId));
+
+            // The add-in of the other version hooks the button too; its content root, two folders
+            // above its assembly, holds no package here.
+            CommandBarButton other = new CommandBarButton(ButtonId);
+            Virtual_SmartGripper_AddIn.Class_Virtual_SmartGripper_AddIn.AddinMain();
+            Assert.True(other.UpdateUI());
+            other.Click();
+            Assert.True(Logged("Virtual_SmartGripper_AddIn: --> Project content could not be found"));
         }
 
         [Fact]

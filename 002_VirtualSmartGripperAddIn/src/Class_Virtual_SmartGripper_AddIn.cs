@@ -71,6 +71,7 @@ namespace Virtual_SmartGripper_AddIn
         {
             // Loads this add-in's own assembly into the current application domain.
             AppDomain.CurrentDomain.Load(Assembly.GetExecutingAssembly().FullName);
+            RegisterCommand("Virtual_SmartGripper_AddIn.StartButton");
         }
 
         private static void RegisterCommand(string id)
