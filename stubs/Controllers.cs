@@ -25,7 +25,7 @@ namespace ABB.Robotics.Controllers
         public Controller(string name, string homeDirectory)
         {
             Name = name;
-            home = homeDirectory.EndsWith(Path.DirectorySeparatorChar.ToString()) ? homeDirectory : homeDirectory + Path.DirectorySeparatorChar;
+            home = homeDirectory;
             IOSystem = new IOSystem(this);
             lock (running) running.Add(this);
         }

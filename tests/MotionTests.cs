@@ -161,15 +161,19 @@ namespace SmartGripper.Tests
             Property(g, "FingerPosition", 0.01);
             Assert.All(Mechanisms(g), m => Assert.Equal(0.01, m.GetJointValues()[0]));
             Command(g, 1);
-            StepUntil(() => FingerPosition(g) == 0.025);
+            StepUntil(() => FingerPosition(g) > 0.015);
+            double stopped = FingerPosition(g);
             Simulator.Stop();
             Assert.Equal(SimulationActorState.Ignored, codeBehind.QuerySimulationState(g));
 
-            // Without a simulation the idle emulator takes over (speed back to 0) and moves the
-            // fingers in real time. Emulating just during simulation pauses it, even when set during
-            // one of its steps (here from the step's own joint change): the move waits for the next
-            // simulation.
-            WaitUntil(() => SignalOf(g, "go_hand_ActualSpeed") == 0);
+            // Without a simulation the idle emulator takes over: it goes on with the move in real
+            // time from where the simulation left it, then its speed is back to 0. Emulating just
+            // during simulation pauses it, even when set during one of its steps (here from the
+            // step's own joint change): the move waits for the next simulation, and after that the
+            // emulator stays paused.
+            WaitUntil(() => FingerPosition(g) != stopped);
+            Assert.InRange(OnMain(() => FingerPosition(g)), stopped, 0.024);
+            WaitUntil(() => FingerPosition(g) == 0.025 && SignalOf(g, "go_hand_ActualSpeed") == 0);
             Mechanism m = Mechanisms(g)[0];
             EventHandler pause = (s, e) => { if (m.GetJointValues()[0] < 0.02) g.IOSignals["di_EmulateJustDuringSim"].Value = 1; };
             m.JointValuesChanged += pause;
@@ -183,8 +187,10 @@ namespace SmartGripper.Tests
             Simulator.Start();
             StepUntil(() => FingerPosition(g) == 0);
             Simulator.Stop();
-            Signal(g, "di_EmulateJustDuringSim", 0);
             Command(g, 1);
+            System.Threading.Thread.Sleep(300);
+            Assert.Equal(0, OnMain(() => FingerPosition(g)));
+            Signal(g, "di_EmulateJustDuringSim", 0);
             WaitUntil(() => FingerPosition(g) == 0.025);
         }
     }

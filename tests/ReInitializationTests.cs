@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using ABB.Robotics.Math;
 using ABB.Robotics.RobotStudio;
 using ABB.Robotics.RobotStudio.Stations;
@@ -46,6 +47,11 @@ namespace SmartGripper.Tests
                 Assert.True(g.GraphicComponents.Single(c => c.Name == "UpFinger_0").Visible);
                 Assert.Equal(0.025, mechs[0].GetJointValues()[0]);
             }
+            // Each rebuild replaces the gripper's undo, redo and save handlers instead of adding more.
+            int Handlers(System.Type type, object owner, string name) =>
+                ((System.Delegate)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).GetInvocationList().Length;
+            Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { Handlers(typeof(UndoContext), Project.UndoContext, "Undone"),
+                Handlers(typeof(UndoContext), Project.UndoContext, "Redone"), Handlers(typeof(Project), host.Station, "Saving"), Handlers(typeof(Project), host.Station, "Saved") });
             Command(g, 2);
             WaitUntil(() => FingerPosition(g) == 0);
         }

@@ -19,6 +19,8 @@ namespace SC_SmartGripper
         private static string str_DirPathOf_ProjectContent_LOCAL = "";
         private static int Amount_SavingStarted = 0;
         private static readonly object lockMechs_SetAllJointValues = new object();
+        // Save and undo/redo handlers of each SmartComponent, replaced on each (re)initialization.
+        private static readonly Dictionary<SmartComponent, EventHandler[]> dict_ProjectHandlers = new Dictionary<SmartComponent, EventHandler[]>();
 
         #endregion STATICVARS
 
@@ -1427,7 +1429,11 @@ namespace SC_SmartGripper
 
             OnTimeStep_ExecutionHandling(scParent, d_timestep_length_ms);
 
-            scParent.StateCache["LOT"] = Convert.ToInt64(simulationTime);
+            // The idle emulator goes on from the wall-clock time of this step, unless it is paused.
+            if (scParent.StateCache.ContainsKey("LOT"))
+            {
+                scParent.StateCache["LOT"] = DateTimeOffset.Now.ToUnixTimeMilliseconds();
+            }
         }
 
         /// <summary>
@@ -1972,21 +1978,27 @@ namespace SC_SmartGripper
 
             // Add Callback methods for Export/Save and Undo/Redo, to restore Smartcomponent structure + UserInputProperties
             Project prj_active = station;
-            prj_active.Saving += BeforeSaveCallback;
-            prj_active.Saved += new EventHandler((sender, e) =>
+            // Remove the handlers of an earlier initialization, so each undo/redo re-initializes once.
+            if (dict_ProjectHandlers.TryGetValue(scParent, out EventHandler[] eh_arry_old))
+            {
+                prj_active.Saving -= BeforeSaveCallback;
+                prj_active.Saved -= eh_arry_old[0];
+                Project.UndoContext.Undone -= eh_arry_old[1];
+                Project.UndoContext.Redone -= eh_arry_old[1];
+            }
+            EventHandler eh_saved = new EventHandler((sender, e) =>
             {
                 AfterSaveCallback(sender, e, scParent);
             });
-
-            Project.UndoContext.Undone += new EventHandler((sender, e) =>
+            EventHandler eh_undoContext = new EventHandler((sender, e) =>
             {
                 OnUndoContext(sender, e, scParent);
             });
-
-            Project.UndoContext.Redone += new EventHandler((sender, e) =>
-            {
-                OnUndoContext(sender, e, scParent);
-            });
+            dict_ProjectHandlers[scParent] = new EventHandler[] { eh_saved, eh_undoContext };
+            prj_active.Saving += BeforeSaveCallback;
+            prj_active.Saved += eh_saved;
+            Project.UndoContext.Undone += eh_undoContext;
+            Project.UndoContext.Redone += eh_undoContext;
 
             scParent.IOSignals["ReInitialization_Enabled"].Value = 0;
             // Disconnect SmartComponent in StationLogic until a supported robot is found.
@@ -3267,16 +3279,19 @@ namespace SC_SmartGripper
             // Switch signal to set hand to move method
             if (!scParent.StateCache.TryGetValue("ctrl", out object obj_Controller))
             {
+                scParent.StateCache.Remove("SwitchHandCmd");
                 return;
             }
             if (!scParent.StateCache.TryGetValue("chir", out object obj_Chirality))
             {
+                scParent.StateCache.Remove("SwitchHandCmd");
                 return;
             }
 
             string str_Chirality = (string)obj_Chirality;
             if (str_Chirality == null)
             {
+                scParent.StateCache.Remove("SwitchHandCmd");
                 return;
             }
 
@@ -3565,7 +3580,7 @@ namespace SC_SmartGripper
                             if (task.GetModule(str_ModTxt) == null)
                             {
                                 string str_ModulePath = cs_cs.GetEnvironmentVariable("HOME");
-                                if (!cs_cs.FileSystem.FileExists(str_ModulePath + Path.PathSeparator + str_ModTxt + ".sys"))
+                                if (!cs_cs.FileSystem.FileExists(Path.Combine(str_ModulePath, str_ModTxt + ".sys")))
                                 {
                                     cs_cs.FileSystem.RemoteDirectory = str_ModulePath;
                                     cs_cs.FileSystem.LocalDirectory = str_DirPathOf_ProjectContent_LOCAL + Constants.STR_SUBPATH_RAPID;
@@ -3574,7 +3589,7 @@ namespace SC_SmartGripper
                                 try
                                 {
                                     // Load RAPID Module while running (Will not AutoUnload, because of execution on this procedure and no Routine is Executed.
-                                    task.LoadModuleFromFile(str_ModulePath + str_ModTxt + ".sys", ABB.Robotics.Controllers.RapidDomain.RapidLoadMode.Replace);
+                                    task.LoadModuleFromFile(Path.Combine(str_ModulePath, str_ModTxt + ".sys"), ABB.Robotics.Controllers.RapidDomain.RapidLoadMode.Replace);
                                 }
                                 catch (Exception ex)
                                 {
