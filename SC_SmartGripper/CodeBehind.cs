@@ -189,11 +189,11 @@ namespace SC_SmartGripper
         /// Called only within the initialization of the SmartComponent.
         /// </summary>
         /// <param name="path_location_dir"></param>
-        private static void UnwantedMethod_Update_SG_RapidVersion(string path_location_dir)
+        private static void Update_SG_RapidVersion(string path_location_dir)
         {
             string[] strArry_filesToSync = new string[] { "HandDriver.sys", "Hand_EIO.cfg", "Hand_MMC.cfg", "Hand_EIO_2.cfg" };
-            string str_DAY_path_src = path_location_dir + "SAY" + Path.DirectorySeparatorChar;
-            string str_DAY_path_src_ScopeXIII = path_location_dir + "DAY" + Path.DirectorySeparatorChar;
+            string str_SAY_path_src = path_location_dir + "SAY" + Path.DirectorySeparatorChar;
+            string str_DAY_path_src = path_location_dir + "DAY" + Path.DirectorySeparatorChar;
             string str_DAY_path_dst = Path.DirectorySeparatorChar + "options" + Path.DirectorySeparatorChar + "SmartGripper";
             string str_DAY_path_SysFolder_DirTo = Path.DirectorySeparatorChar + "config" + Path.DirectorySeparatorChar;
             string str_DAY_path_RapidFolder_DirTo = Path.DirectorySeparatorChar + "rapid" + Path.DirectorySeparatorChar;
@@ -232,7 +232,7 @@ namespace SC_SmartGripper
                     // Get path to RobotWare version for RW6
                     str_DAY_path_dst_CompleteFolder_File = pathLocalLow + str_RobotWare_VersionFolder + str_DAY_path_dst;
                     // Check folder content, update if required
-                    if (Directory.Exists(str_DAY_path_dst_CompleteFolder_File) && !File.ReadLines(str_DAY_path_src + strArry_filesToSync[0]).SequenceEqual(File.ReadLines(str_DAY_path_dst_CompleteFolder_File + str_DAY_path_RapidFolder_DirTo + strArry_filesToSync[0])))
+                    if (Directory.Exists(str_DAY_path_dst_CompleteFolder_File) && !File.ReadLines(str_SAY_path_src + strArry_filesToSync[0]).SequenceEqual(File.ReadLines(str_DAY_path_dst_CompleteFolder_File + str_DAY_path_RapidFolder_DirTo + strArry_filesToSync[0])))
                     {
                         SG_msg_warning_ReplacedRapidModule(str_DAY_path_dst_CompleteFolder_File);
                         try
@@ -254,10 +254,10 @@ namespace SC_SmartGripper
                             File.Delete(str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[1]);
                             File.Delete(str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[2]);
 
-                            File.Copy(str_DAY_path_src + strArry_filesToSync[0], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_RapidFolder_DirTo + strArry_filesToSync[0], true);
+                            File.Copy(str_SAY_path_src + strArry_filesToSync[0], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_RapidFolder_DirTo + strArry_filesToSync[0], true);
 
-                            File.Copy(str_DAY_path_src + strArry_filesToSync[1], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[1], true);
-                            File.Copy(str_DAY_path_src + strArry_filesToSync[2], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[2], true);
+                            File.Copy(str_SAY_path_src + strArry_filesToSync[1], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[1], true);
+                            File.Copy(str_SAY_path_src + strArry_filesToSync[2], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[2], true);
                         }
                         catch
                         {
@@ -272,7 +272,7 @@ namespace SC_SmartGripper
 
                     // Check folder content, update if required
                     if (Directory.Exists(str_DAY_path_dst_CompleteFolder_File + str_DAY_path_LocalLow_RapidFolder_DirTo) &&
-                        !File.ReadLines(str_DAY_path_src_ScopeXIII + strArry_filesToSync[0]).SequenceEqual(File.ReadLines(str_DAY_path_dst_CompleteFolder_File + str_DAY_path_LocalLow_RapidFolder_DirTo + strArry_filesToSync[0])))
+                        !File.ReadLines(str_DAY_path_src + strArry_filesToSync[0]).SequenceEqual(File.ReadLines(str_DAY_path_dst_CompleteFolder_File + str_DAY_path_LocalLow_RapidFolder_DirTo + strArry_filesToSync[0])))
                     {
 
                         SG_msg_warning_ReplacedRapidModule(str_DAY_path_dst_CompleteFolder_File);
@@ -292,10 +292,10 @@ namespace SC_SmartGripper
                             File.Delete(str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[1]);
                             File.Delete(str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[2]);
 
-                            File.Copy(str_DAY_path_src_ScopeXIII + strArry_filesToSync[0], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_LocalLow_RapidFolder_DirTo + strArry_filesToSync[0], true);
+                            File.Copy(str_DAY_path_src + strArry_filesToSync[0], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_LocalLow_RapidFolder_DirTo + strArry_filesToSync[0], true);
 
-                            File.Copy(str_DAY_path_src_ScopeXIII + strArry_filesToSync[1], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[1], true);
-                            File.Copy(str_DAY_path_src_ScopeXIII + strArry_filesToSync[2], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[2], true);
+                            File.Copy(str_DAY_path_src + strArry_filesToSync[1], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[1], true);
+                            File.Copy(str_DAY_path_src + strArry_filesToSync[2], str_DAY_path_dst_CompleteFolder_File + str_DAY_path_SysFolder_DirTo + strArry_filesToSync[2], true);
                         }
                         catch
                         {
@@ -335,7 +335,7 @@ namespace SC_SmartGripper
             if (!b_ReInitialize)
             {
                 // -- Needed for update scope given by the Addin --
-                UnwantedMethod_Update_SG_RapidVersion(str_DirPathOf_ProjectContent_LOCAL + Constants.STR_SUBPATH_RAPID);
+                Update_SG_RapidVersion(str_DirPathOf_ProjectContent_LOCAL + Constants.STR_SUBPATH_RAPID);
             }
 
             // - Clear GraphicComponents in SmartComponent.
@@ -908,28 +908,28 @@ namespace SC_SmartGripper
         {
             // Stays 0 when the target is null or no mechanisms are cached, so the step loop treats
             // the move as finished at once.
-            double d_timeNoFillStateCache_ms = 0; // Time which should be coded in, if there is no new target Found
+            double d_moveTimeRemain_ms = 0; // Time which should be coded in, if there is no new target Found
             if (d_arr_Target != null && scParent.StateCache.TryGetValue("meA", out object obj_mechs))
             {
                 // Only joint 0 of mechanism 0 sets the distance, because all five mechanisms are
                 // driven to the same joint values.
-                d_timeNoFillStateCache_ms = Math.Abs(((Mechanism[])obj_mechs)[0].GetJointValues()[0] - d_arr_Target[0]);
+                d_moveTimeRemain_ms = Math.Abs(((Mechanism[])obj_mechs)[0].GetJointValues()[0] - d_arr_Target[0]);
 
                 // The signal is read as an integer scaled by 0.0001; for example, a
                 // gi_hand_MaxSpeed of 200 gives 0.02 per millisecond.
                 double d_actSpeed = Convert.ToInt32(scParent.IOSignals["gi_hand_MaxSpeed"].Value) * 0.0001; // transform m/s into (mm/ms)
                 // Travel time is distance over speed times 1000. For example, a distance of 0.025
                 // at a signal of 200 gives 0.025 / 0.02 * 1000 = 1250 ms.
-                d_timeNoFillStateCache_ms = d_timeNoFillStateCache_ms / d_actSpeed * 1000; // Calc time for route and transform in milli seconds.
+                d_moveTimeRemain_ms = d_moveTimeRemain_ms / d_actSpeed * 1000; // Calc time for route and transform in milli seconds.
             }
 
             if (scParent.StateCache.ContainsKey("mtr"))
             {
-                scParent.StateCache["mtr"] = d_timeNoFillStateCache_ms;
+                scParent.StateCache["mtr"] = d_moveTimeRemain_ms;
             }
             else
             {
-                scParent.StateCache.Add("mtr", d_timeNoFillStateCache_ms);
+                scParent.StateCache.Add("mtr", d_moveTimeRemain_ms);
             }
 
             if (scParent.StateCache.ContainsKey("meT"))
@@ -1009,7 +1009,7 @@ namespace SC_SmartGripper
                 scParent = component;
             }
 
-            double[] d_arr_Dummy = new double[1];
+            double[] d_arr_Target = new double[1];
 
             if (strSignalname == "di_Hide_SC")
             {
@@ -1119,25 +1119,25 @@ namespace SC_SmartGripper
                 {
                     // Targets 0 and 0.025 are the two joint ends that the commands in this branch
                     // drive to.
-                    d_arr_Dummy[0] = 0;
-                    SG_SetNewMechTarget(scParent, d_arr_Dummy);
+                    d_arr_Target[0] = 0;
+                    SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
                 else if (i_signalValue == 1) // CmdRelease
                 {
-                    d_arr_Dummy[0] = 0.025;
-                    SG_SetNewMechTarget(scParent, d_arr_Dummy);
+                    d_arr_Target[0] = 0.025;
+                    SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
                 else if (i_signalValue == 15) // CmdGrip1Calib
                 {
                     // calibrate at home position
-                    d_arr_Dummy[0] = 0;
-                    SG_SetNewMechTarget(scParent, d_arr_Dummy);
+                    d_arr_Target[0] = 0;
+                    SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
                 else if (i_signalValue == 16) // CmdGrip2Calib
                 {
                     // calibrate at release position
-                    d_arr_Dummy[0] = 0.025;
-                    SG_SetNewMechTarget(scParent, d_arr_Dummy);
+                    d_arr_Target[0] = 0.025;
+                    SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
                 else if (i_signalValue == 5) // CmdStop
                 {
@@ -1151,25 +1151,25 @@ namespace SC_SmartGripper
                 }
                 else if (i_signalValue == 7) // CmdGrip1Basic
                 {
-                    d_arr_Dummy[0] = 0;
-                    SG_SetNewMechTarget(scParent, d_arr_Dummy);
+                    d_arr_Target[0] = 0;
+                    SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
                 else if (i_signalValue == 8) // CmdGrip1Step
                 {
-                    d_arr_Dummy[0] = 0.025;
-                    SG_SetNewMechTarget(scParent, d_arr_Dummy);
+                    d_arr_Target[0] = 0.025;
+                    SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
                 else if (i_signalValue == 4) // CmdGrip1Min
                 {
                     // The min position signal uses the same 0.0001 scale and is offset by
                     // Calibrated_Zero. For example, 100 with zero 0.002 gives a target of 0.012.
-                    d_arr_Dummy[0] = Convert.ToInt32(scParent.IOSignals["gi_hand_MinPosition"].Value) * 0.0001 + (double)scParent.Properties["Calibrated_Zero"].Value;
-                    SG_SetNewMechTarget(scParent, d_arr_Dummy);
+                    d_arr_Target[0] = Convert.ToInt32(scParent.IOSignals["gi_hand_MinPosition"].Value) * 0.0001 + (double)scParent.Properties["Calibrated_Zero"].Value;
+                    SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
                 else if (i_signalValue == 3) // CmdGrip1Max
                 {
-                    d_arr_Dummy[0] = Convert.ToInt32(scParent.IOSignals["gi_hand_MaxPosition"].Value) * 0.0001 + (double)scParent.Properties["Calibrated_Zero"].Value;
-                    SG_SetNewMechTarget(scParent, d_arr_Dummy);
+                    d_arr_Target[0] = Convert.ToInt32(scParent.IOSignals["gi_hand_MaxPosition"].Value) * 0.0001 + (double)scParent.Properties["Calibrated_Zero"].Value;
+                    SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
                 else if (i_signalValue == 11 || i_signalValue == 20) // CmdReset, CmdReCalib
                 {
@@ -1205,15 +1205,15 @@ namespace SC_SmartGripper
                     // Update Gripper model, if SysState = Stop / Cont
                     if (i_signalValue == 4) // Stop
                     {
-                        d_arr_Dummy[0] = 0;
+                        d_arr_Target[0] = 0;
                         // Update gripper model during pull back after stop, because it stops in the middle.
-                        SG_SetNewMechTarget(scParent, d_arr_Dummy);
+                        SG_SetNewMechTarget(scParent, d_arr_Target);
                     }
                     else if (i_signalValue == 5) // Cont
                     {
-                        d_arr_Dummy[0] = 0.025;
+                        d_arr_Target[0] = 0.025;
                         // Update gripper model during rampup after stop, because it stops in the middle.
-                        SG_SetNewMechTarget(scParent, d_arr_Dummy);
+                        SG_SetNewMechTarget(scParent, d_arr_Target);
                     }
                 }
             }
@@ -3300,18 +3300,18 @@ namespace SC_SmartGripper
             {
                 // A new PC SDK connection is opened on each call, using the controller's system
                 // id.
-                ABB.Robotics.Controllers.Controller cs_cs = ABB.Robotics.Controllers.Controller.Connect(new Guid(controller.SystemId), ABB.Robotics.Controllers.ConnectionType.RobotStudio, false);
-                if (cs_cs != null)
+                ABB.Robotics.Controllers.Controller ctrl_Connection = ABB.Robotics.Controllers.Controller.Connect(new Guid(controller.SystemId), ABB.Robotics.Controllers.ConnectionType.RobotStudio, false);
+                if (ctrl_Connection != null)
                 {
                     // Writing controller signals needs mastership; the using block releases it
                     // even when writing fails.
-                    using (ABB.Robotics.Controllers.Mastership.Request(cs_cs))
+                    using (ABB.Robotics.Controllers.Mastership.Request(ctrl_Connection))
                     {
-                        string log = cs_cs.IOSystem.GetUnit("Hand" + str_Chirality) != null ? cs_cs.IOSystem.GetUnit("Hand" + str_Chirality).LogicalState.LogicalState.ToString() : "";
+                        string str_UnitState = ctrl_Connection.IOSystem.GetUnit("Hand" + str_Chirality) != null ? ctrl_Connection.IOSystem.GetUnit("Hand" + str_Chirality).LogicalState.LogicalState.ToString() : "";
                         // A disabled Hand unit only logs a warning; its signals stay unchanged.
-                        if (log == "Enabled")
+                        if (str_UnitState == "Enabled")
                         {
-                            ABB.Robotics.Controllers.IOSystemDomain.SignalCollection sig_IOs = cs_cs.IOSystem.GetSignals((ABB.Robotics.Controllers.IOSystemDomain.IOFilterTypes.Signal), "Hand" + str_Chirality);
+                            ABB.Robotics.Controllers.IOSystemDomain.SignalCollection sig_IOs = ctrl_Connection.IOSystem.GetSignals((ABB.Robotics.Controllers.IOSystemDomain.IOFilterTypes.Signal), "Hand" + str_Chirality);
                             if (sig_IOs != null)
                             {
                                 List<ABB.Robotics.Controllers.IOSystemDomain.Signal> it_sig_IOs = sig_IOs.ToList<ABB.Robotics.Controllers.IOSystemDomain.Signal>();
@@ -3368,15 +3368,15 @@ namespace SC_SmartGripper
             RsIrc5Controller controller = obj_Controller as RsIrc5Controller;
             if (controller != null)
             {
-                ABB.Robotics.Controllers.Controller cs_cs = ABB.Robotics.Controllers.Controller.Connect(new Guid(controller.SystemId), ABB.Robotics.Controllers.ConnectionType.RobotStudio, false);
-                if (cs_cs != null)
+                ABB.Robotics.Controllers.Controller ctrl_Connection = ABB.Robotics.Controllers.Controller.Connect(new Guid(controller.SystemId), ABB.Robotics.Controllers.ConnectionType.RobotStudio, false);
+                if (ctrl_Connection != null)
                 {
-                    using (ABB.Robotics.Controllers.Mastership.Request(cs_cs))
+                    using (ABB.Robotics.Controllers.Mastership.Request(ctrl_Connection))
                     {
-                        string log = cs_cs.IOSystem.GetUnit("Hand" + str_Chirality) != null ? cs_cs.IOSystem.GetUnit("Hand" + str_Chirality).LogicalState.LogicalState.ToString() : "";
-                        if (log == "Enabled")
+                        string str_UnitState = ctrl_Connection.IOSystem.GetUnit("Hand" + str_Chirality) != null ? ctrl_Connection.IOSystem.GetUnit("Hand" + str_Chirality).LogicalState.LogicalState.ToString() : "";
+                        if (str_UnitState == "Enabled")
                         {
-                            ABB.Robotics.Controllers.IOSystemDomain.SignalCollection sig_IOs = cs_cs.IOSystem.GetSignals((ABB.Robotics.Controllers.IOSystemDomain.IOFilterTypes.Signal), "Hand" + str_Chirality);
+                            ABB.Robotics.Controllers.IOSystemDomain.SignalCollection sig_IOs = ctrl_Connection.IOSystem.GetSignals((ABB.Robotics.Controllers.IOSystemDomain.IOFilterTypes.Signal), "Hand" + str_Chirality);
                             if (sig_IOs != null)
                             {
                                 List<ABB.Robotics.Controllers.IOSystemDomain.Signal> it_sig_IOs = sig_IOs.ToList<ABB.Robotics.Controllers.IOSystemDomain.Signal>();
@@ -3466,15 +3466,15 @@ namespace SC_SmartGripper
             if (str_Chirality != null)
             {
 
-                ABB.Robotics.Controllers.Controller cs_cs = ABB.Robotics.Controllers.Controller.Connect(new Guid(controller.SystemId), ABB.Robotics.Controllers.ConnectionType.RobotStudio, false);
-                if (cs_cs != null)
+                ABB.Robotics.Controllers.Controller ctrl_Connection = ABB.Robotics.Controllers.Controller.Connect(new Guid(controller.SystemId), ABB.Robotics.Controllers.ConnectionType.RobotStudio, false);
+                if (ctrl_Connection != null)
                 {
-                    using (ABB.Robotics.Controllers.Mastership.Request(cs_cs))
+                    using (ABB.Robotics.Controllers.Mastership.Request(ctrl_Connection))
                     {
-                        string log = cs_cs.IOSystem.GetUnit("Hand" + str_Chirality) != null ? cs_cs.IOSystem.GetUnit("Hand" + str_Chirality).LogicalState.LogicalState.ToString() : "";
-                        if (log == "Enabled")
+                        string str_UnitState = ctrl_Connection.IOSystem.GetUnit("Hand" + str_Chirality) != null ? ctrl_Connection.IOSystem.GetUnit("Hand" + str_Chirality).LogicalState.LogicalState.ToString() : "";
+                        if (str_UnitState == "Enabled")
                         {
-                            ABB.Robotics.Controllers.IOSystemDomain.SignalCollection sig_IOs = cs_cs.IOSystem.GetSignals((ABB.Robotics.Controllers.IOSystemDomain.IOFilterTypes.Signal), "Hand" + str_Chirality);
+                            ABB.Robotics.Controllers.IOSystemDomain.SignalCollection sig_IOs = ctrl_Connection.IOSystem.GetSignals((ABB.Robotics.Controllers.IOSystemDomain.IOFilterTypes.Signal), "Hand" + str_Chirality);
                             if (sig_IOs != null)
                             {
                                 List<ABB.Robotics.Controllers.IOSystemDomain.Signal> it_sig_IOs = sig_IOs.ToList<ABB.Robotics.Controllers.IOSystemDomain.Signal>();
@@ -3570,7 +3570,7 @@ namespace SC_SmartGripper
 
                         // The module is loaded only when the IO unit was enabled and the task
                         // exists.
-                        ABB.Robotics.Controllers.RapidDomain.Task task = cs_cs.Rapid.GetTask(str_name_t_of_mech_unit);
+                        ABB.Robotics.Controllers.RapidDomain.Task task = ctrl_Connection.Rapid.GetTask(str_name_t_of_mech_unit);
                         if (b_ret && task != null)
                         {
                             // Add Module to SYS RAPID file
@@ -3579,12 +3579,12 @@ namespace SC_SmartGripper
                             // This skips the upload when the task already has the module.
                             if (task.GetModule(str_ModTxt) == null)
                             {
-                                string str_ModulePath = cs_cs.GetEnvironmentVariable("HOME");
-                                if (!cs_cs.FileSystem.FileExists(Path.Combine(str_ModulePath, str_ModTxt + ".sys")))
+                                string str_ModulePath = ctrl_Connection.GetEnvironmentVariable("HOME");
+                                if (!ctrl_Connection.FileSystem.FileExists(Path.Combine(str_ModulePath, str_ModTxt + ".sys")))
                                 {
-                                    cs_cs.FileSystem.RemoteDirectory = str_ModulePath;
-                                    cs_cs.FileSystem.LocalDirectory = str_DirPathOf_ProjectContent_LOCAL + Constants.STR_SUBPATH_RAPID;
-                                    cs_cs.FileSystem.PutFile(str_ModTxt + ".sys", str_ModTxt + ".sys", true);
+                                    ctrl_Connection.FileSystem.RemoteDirectory = str_ModulePath;
+                                    ctrl_Connection.FileSystem.LocalDirectory = str_DirPathOf_ProjectContent_LOCAL + Constants.STR_SUBPATH_RAPID;
+                                    ctrl_Connection.FileSystem.PutFile(str_ModTxt + ".sys", str_ModTxt + ".sys", true);
                                 }
                                 try
                                 {
@@ -3752,8 +3752,8 @@ namespace SC_SmartGripper
         private static ProjectObject SG_GetPart_From_RefPartMechLink_SenseAlongLine(PartMechanismLink partMechanismLink, Vector3 v3_start, Vector3 v3_end, double radius)
         {
             // Sensing returns null when the link is not in a station.
-            Station station0 = partMechanismLink.ContainingProject as Station;
-            if (station0 == null)
+            Station station = partMechanismLink.ContainingProject as Station;
+            if (station == null)
             {
                 return null;
             }
@@ -3765,7 +3765,7 @@ namespace SC_SmartGripper
 
             ProjectObject closestPart = null;
             Vector3 vector = Vector3.ZeroVector;
-            if (CheckLineIntersection(station0, v3_start, v3_end, radius, out closestPart, out vector))
+            if (CheckLineIntersection(station, v3_start, v3_end, radius, out closestPart, out vector))
             {
                 return closestPart;
             }
@@ -3780,34 +3780,34 @@ namespace SC_SmartGripper
         /// <returns></returns>
         private static List<ProjectObject>[] SG_Get_arryOfListOfPrjObj_SensedProjectObjects(PartMechanismLink[] pml_arry_ReferenceForSensors_Vacuum, bool b_Vacuum2)
         {
-            List<ProjectObject>[] pml_UsedForSensing = null;
+            List<ProjectObject>[] listPo_Sensed = null;
             if (pml_arry_ReferenceForSensors_Vacuum != null)
             {
-                pml_UsedForSensing = new List<ProjectObject>[pml_arry_ReferenceForSensors_Vacuum.Length];
-                for (int idx_temp = 0; idx_temp < pml_UsedForSensing.Length; idx_temp++)
+                listPo_Sensed = new List<ProjectObject>[pml_arry_ReferenceForSensors_Vacuum.Length];
+                for (int idx_temp = 0; idx_temp < listPo_Sensed.Length; idx_temp++)
                 {
-                    pml_UsedForSensing[idx_temp] = new List<ProjectObject>();
+                    listPo_Sensed[idx_temp] = new List<ProjectObject>();
                 }
 
-                int i_idx_currentPmlinks = 1;
+                int i_side_Vacuum = 1;
                 if (b_Vacuum2)
                 {
-                    i_idx_currentPmlinks = -1;
+                    i_side_Vacuum = -1;
                 }
 
                 int i_idx = 0;
                 double d_senseRadius = 0.0001;
                 // space of the z scale, most jumped in x scale to have the same as the arms and not vacuum in front!
-                Vector3 v3_senseStartLocation = new Vector3(0.0045 * i_idx_currentPmlinks, 0, 0);
+                Vector3 v3_senseStartLocation = new Vector3(0.0045 * i_side_Vacuum, 0, 0);
                 Vector3 v3_senseEndLocation = new Vector3(
-                    0.063 * i_idx_currentPmlinks, 0.0185, 0.0365
+                    0.063 * i_side_Vacuum, 0.0185, 0.0365
                     );
 
                 // The line runs from end+start to end in link coordinates, with a radius of
                 // 0.0001.
-                pml_UsedForSensing[i_idx].Add(SG_GetPart_From_RefPartMechLink_SenseAlongLine(pml_arry_ReferenceForSensors_Vacuum[i_idx], v3_senseEndLocation.Add(v3_senseStartLocation), v3_senseEndLocation, d_senseRadius));
+                listPo_Sensed[i_idx].Add(SG_GetPart_From_RefPartMechLink_SenseAlongLine(pml_arry_ReferenceForSensors_Vacuum[i_idx], v3_senseEndLocation.Add(v3_senseStartLocation), v3_senseEndLocation, d_senseRadius));
             }
-            return pml_UsedForSensing;
+            return listPo_Sensed;
         }
 
         /// <summary>
@@ -3875,8 +3875,8 @@ namespace SC_SmartGripper
                 return null;
             }
 
-            List<ProjectObject>[] pml_UsedForSensing = SG_Get_arryOfListOfPrjObj_SensedProjectObjects(obj_pmlArfSV as PartMechanismLink[], b_Vacuum2);
-            if (pml_UsedForSensing == null)
+            List<ProjectObject>[] listPo_Sensed = SG_Get_arryOfListOfPrjObj_SensedProjectObjects(obj_pmlArfSV as PartMechanismLink[], b_Vacuum2);
+            if (listPo_Sensed == null)
             {
                 return null;
             }
@@ -3887,7 +3887,7 @@ namespace SC_SmartGripper
             for (i_idx = 0; i_idx < 1; i_idx++)
             {
                 // do not detect same parts then sense
-                List<ProjectObject> listPo_temp = pml_UsedForSensing[i_idx].ToList();
+                List<ProjectObject> listPo_temp = listPo_Sensed[i_idx].ToList();
                 if (listPo_temp != null)
                 {
                     listPo_temp.RemoveAll(item => item == null);

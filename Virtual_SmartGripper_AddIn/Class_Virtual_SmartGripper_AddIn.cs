@@ -138,21 +138,21 @@ namespace Virtual_SmartGripper_AddIn
 
                                 if (list_SmartComponent.Count > 0)
                                 {
-                                    SmartComponent[] apre = list_SmartComponent.ToArray();
+                                    SmartComponent[] arry_SmartComponent = list_SmartComponent.ToArray();
                                     
-                                    for (int i = 0; i < apre.Length; i++)
+                                    for (int i = 0; i < arry_SmartComponent.Length; i++)
                                     {
-                                        if (apre[i].Properties.Contains("Unique_Id_SC_SmartGripper"))
+                                        if (arry_SmartComponent[i].Properties.Contains("Unique_Id_SC_SmartGripper"))
                                         {
                                             // A component counts as an earlier gripper only if it
                                             // has this marker property with this exact value, so
                                             // other smart components never block a number.
-                                            if (apre[i].Properties["Unique_Id_SC_SmartGripper"].Value.ToString() == "Flow_112358132134")
+                                            if (arry_SmartComponent[i].Properties["Unique_Id_SC_SmartGripper"].Value.ToString() == "Flow_112358132134")
                                             {
                                                 // The component's name is what gets collected, not
                                                 // the marker, so a gripper renamed by the user frees
                                                 // its numbered slot.
-                                                list_ids_SC_SmartGripper.Add(apre[i].Name);
+                                                list_ids_SC_SmartGripper.Add(arry_SmartComponent[i].Name);
                                             }
                                         }
                                     }
