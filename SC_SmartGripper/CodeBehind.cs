@@ -345,8 +345,7 @@ namespace SC_SmartGripper
             // -- Load Libary, Set Properties -- (not thread safe)
 
 
-            Mechanism[] mec_Arry_mech = null;
-            mec_Arry_mech = SG_LoadLibMechanisms(component, str_DirPathOf_ProjectContent_LOCAL + Constants.STR_SUBPATH_LibComponents + Constants.STR_SUBPATH_Mechanism);
+            Mechanism[] mec_Arry_mech = SG_LoadLibMechanisms(component, str_DirPathOf_ProjectContent_LOCAL + Constants.STR_SUBPATH_LibComponents + Constants.STR_SUBPATH_Mechanism);
             // The library mechanisms are cached under "meA" right away. Initialize_SC later
             // replaces them with the ones found in scParent.
             component.StateCache.Add("meA", mec_Arry_mech);
@@ -1184,7 +1183,7 @@ namespace SC_SmartGripper
                         {
                             // The current joint value becomes the new zero, so the reported
                             // position restarts at 0.
-                            scParent.Properties["Calibrated_Zero"].Value = (double)mechs[0].GetJointValues()[0];
+                            scParent.Properties["Calibrated_Zero"].Value = mechs[0].GetJointValues()[0];
                             scParent.IOSignals["go_hand_ActualPosition"].Value = 0;
                         }
                     }
@@ -2754,8 +2753,7 @@ namespace SC_SmartGripper
                         d_Arry_Target = d_arr_jointCurrent.ToArray();
 
                         // update time of Movement and
-                        double d_movementTime_new = d_movementTime_ms - d_timestep_length_ms;
-                        scParent.StateCache["mtr"] = d_movementTime_new;
+                        scParent.StateCache["mtr"] = d_movementTime_ms - d_timestep_length_ms;
 
                         RobotStudioAPI.RunOnMainThread(() =>
                         {
@@ -2808,8 +2806,7 @@ namespace SC_SmartGripper
             */
             bool b_Detach = true;
             bool b_Attach = true;
-            ProjectObject po;
-            po = Get_PrjObjFrom_SC_StateCache_AttachableTo_Fingers(scParent);
+            ProjectObject po = Get_PrjObjFrom_SC_StateCache_AttachableTo_Fingers(scParent);
             string str_statecacheKey_AS = "AS_F";
 
             // Referencing statecache parameter
@@ -3314,7 +3311,7 @@ namespace SC_SmartGripper
                             ABB.Robotics.Controllers.IOSystemDomain.SignalCollection sig_IOs = ctrl_Connection.IOSystem.GetSignals((ABB.Robotics.Controllers.IOSystemDomain.IOFilterTypes.Signal), "Hand" + str_Chirality);
                             if (sig_IOs != null)
                             {
-                                List<ABB.Robotics.Controllers.IOSystemDomain.Signal> it_sig_IOs = sig_IOs.ToList<ABB.Robotics.Controllers.IOSystemDomain.Signal>();
+                                List<ABB.Robotics.Controllers.IOSystemDomain.Signal> it_sig_IOs = sig_IOs.ToList();
                                 if (it_sig_IOs != null)
                                 {
                                     foreach (ABB.Robotics.Controllers.IOSystemDomain.Signal sig_IO in it_sig_IOs)
@@ -3379,7 +3376,7 @@ namespace SC_SmartGripper
                             ABB.Robotics.Controllers.IOSystemDomain.SignalCollection sig_IOs = ctrl_Connection.IOSystem.GetSignals((ABB.Robotics.Controllers.IOSystemDomain.IOFilterTypes.Signal), "Hand" + str_Chirality);
                             if (sig_IOs != null)
                             {
-                                List<ABB.Robotics.Controllers.IOSystemDomain.Signal> it_sig_IOs = sig_IOs.ToList<ABB.Robotics.Controllers.IOSystemDomain.Signal>();
+                                List<ABB.Robotics.Controllers.IOSystemDomain.Signal> it_sig_IOs = sig_IOs.ToList();
                                 if (it_sig_IOs != null)
                                 {
                                     if (!b_Vacuum2 && !b_ON)
@@ -3477,7 +3474,7 @@ namespace SC_SmartGripper
                             ABB.Robotics.Controllers.IOSystemDomain.SignalCollection sig_IOs = ctrl_Connection.IOSystem.GetSignals((ABB.Robotics.Controllers.IOSystemDomain.IOFilterTypes.Signal), "Hand" + str_Chirality);
                             if (sig_IOs != null)
                             {
-                                List<ABB.Robotics.Controllers.IOSystemDomain.Signal> it_sig_IOs = sig_IOs.ToList<ABB.Robotics.Controllers.IOSystemDomain.Signal>();
+                                List<ABB.Robotics.Controllers.IOSystemDomain.Signal> it_sig_IOs = sig_IOs.ToList();
                                 if (it_sig_IOs != null)
                                 {
                                     foreach (ABB.Robotics.Controllers.IOSystemDomain.Signal sig_IO in it_sig_IOs)
@@ -3763,9 +3760,7 @@ namespace SC_SmartGripper
             v3_end = localToGlobal.MultiplyPoint(v3_end);
 
 
-            ProjectObject closestPart = null;
-            Vector3 vector = Vector3.ZeroVector;
-            if (CheckLineIntersection(station, v3_start, v3_end, radius, out closestPart, out vector))
+            if (CheckLineIntersection(station, v3_start, v3_end, radius, out ProjectObject closestPart, out _))
             {
                 return closestPart;
             }
@@ -3974,41 +3969,39 @@ namespace SC_SmartGripper
         public static bool CheckLineIntersection(Station station, Vector3 start, Vector3 end, double radius, out ProjectObject closestPart, out Vector3 intersectionPoint)
         {
             double min = double.MaxValue;
-            RobotStudio.API.Internal.APIAssert.IsNotNull(station);
+            APIAssert.IsNotNull(station);
             closestPart = null;
             intersectionPoint = Vector3.ZeroVector;
             Ray ray = new Ray(start, end - start);
             double maxDistance = (end - start).Length();
             // use queue instead of recursive for the ordered breadth first search
-            System.Collections.Generic.Queue<RobotStudio.API.Internal.IGfxObject> candidates = new System.Collections.Generic.Queue<RobotStudio.API.Internal.IGfxObject>();
-            candidates.Enqueue((RobotStudio.API.Internal.IGfxObject)station);
-            Vector3 hitpoint;
-            int num1, num2;
+            Queue<IGfxObject> candidates = new Queue<IGfxObject>();
+            candidates.Enqueue(station);
             // The search is breadth first over bounding boxes. Only parts whose box meets the ray,
             // widened by the radius, are tested exactly.
             while (candidates.Count > 0)
             {
-                RobotStudio.API.Internal.IGfxObject candidate = candidates.Dequeue();
-                RobotStudio.API.Internal.GfxRenderFlags flags = candidate.Gfx.RenderFlags;
-                if ((flags & RobotStudio.API.Internal.GfxRenderFlags.Disable) != 0)
+                IGfxObject candidate = candidates.Dequeue();
+                GfxRenderFlags flags = candidate.Gfx.RenderFlags;
+                if ((flags & GfxRenderFlags.Disable) != 0)
                     continue;
 
                 // when hit a non detectable GC of the part get its root
-                RobotStudio.API.Internal.IGfxObject rootCandidate = null;
+                IGfxObject rootCandidate = null;
                 ProjectObject parent = null;
                 // A non-detectable part is replaced by its nearest detectable ancestor, so the
                 // result can be attached as a whole.
-                if ((flags & RobotStudio.API.Internal.GfxRenderFlags.NonDetectable) != 0)
+                if ((flags & GfxRenderFlags.NonDetectable) != 0)
                 {
                     Part part = candidate as Part;
                     if (part != null)
-                        rootCandidate = (RobotStudio.API.Internal.IGfxObject)part.Parent;
+                        rootCandidate = (IGfxObject)part.Parent;
                     if (rootCandidate != null)
                     {
-                        RobotStudio.API.Internal.GfxRenderFlags rootFlags = rootCandidate.Gfx.RenderFlags;
-                        while (rootCandidate != null && ((rootFlags & RobotStudio.API.Internal.GfxRenderFlags.NonDetectable) != 0 || (flags & RobotStudio.API.Internal.GfxRenderFlags.Disable) != 0))
+                        GfxRenderFlags rootFlags = rootCandidate.Gfx.RenderFlags;
+                        while (rootCandidate != null && ((rootFlags & GfxRenderFlags.NonDetectable) != 0 || (flags & GfxRenderFlags.Disable) != 0))
                         {
-                            rootCandidate = (RobotStudio.API.Internal.IGfxObject)((rootCandidate as Part)?.Parent);
+                            rootCandidate = (IGfxObject)((rootCandidate as Part)?.Parent);
                             if (rootCandidate != null)
                                 rootFlags = rootCandidate.Gfx.RenderFlags;
                         }
@@ -4024,23 +4017,23 @@ namespace SC_SmartGripper
                     IEnumerable<GraphicComponent> components = ((ProjectObject)candidate).GetGraphicComponents(false);
                     if (components != null)
                     {
-                        List<GraphicComponent> listComponents = components.ToList<GraphicComponent>();
-                        for (num1 = 0; num1 < listComponents.Count; num1++)
+                        List<GraphicComponent> listComponents = components.ToList();
+                        for (int idx_component = 0; idx_component < listComponents.Count; idx_component++)
                         {
-                            GraphicComponent item = listComponents[num1];
+                            GraphicComponent item = listComponents[idx_component];
                             if (item != null && item.ContainingProject != null)
                             {
                                 BoundingBox boundingBox = item.GetBoundingBox(true);
                                 if (boundingBox.IsValid())
                                 {
                                     if ((radius > 0 ? boundingBox.Expand(radius) : boundingBox).Intersects(ray))
-                                        candidates.Enqueue((RobotStudio.API.Internal.IGfxObject)item);
+                                        candidates.Enqueue(item);
                                 }
                             }
                         }
                     }
                 }
-                else if (candidate is Part && candidate.Gfx.Shape != null && RobotStudio.API.Internal.ApiServices.Graphics.CollisionDetector.IntersectRay(candidate.Gfx.Shape as RobotStudio.API.Internal.IGfxGeoShape, candidate.Gfx.GlobalMatrix, ray, radius, out hitpoint, out num1, out num2))
+                else if (candidate is Part && candidate.Gfx.Shape != null && ApiServices.Graphics.CollisionDetector.IntersectRay(candidate.Gfx.Shape as IGfxGeoShape, candidate.Gfx.GlobalMatrix, ray, radius, out Vector3 hitpoint, out _, out _))
                 {
                     double dist = (start - hitpoint).Length();
                     // Hits beyond the segment length are ignored, so the test covers the segment
@@ -4179,9 +4172,7 @@ namespace SC_SmartGripper
                 // stays where it is.
                 using (new RobotStudio.Services.Modeling.BuiltIn.TransientChange(po_child as GraphicComponent))
                 {
-                    Matrix4 m4_globalMatOld = Matrix4.Identity;
-
-                    m4_globalMatOld = ((IHasTransform)po_child).Transform.GlobalMatrix;
+                    Matrix4 m4_globalMatOld = ((IHasTransform)po_child).Transform.GlobalMatrix;
 
                     b_ret = (Station.ActiveStation.Attachments.FirstOrDefault(a => a.AttachmentChild == po_child)?.AttachmentParent as IAttachableParent)?.Detach(po_child) ?? false;
                     ((IHasTransform)po_child).Transform.GlobalMatrix = m4_globalMatOld;
@@ -4307,9 +4298,7 @@ namespace SC_SmartGripper
 
                 using (new RobotStudio.Services.Modeling.BuiltIn.TransientChange(po_child as GraphicComponent))
                 {
-                    Matrix4 m4_globalMatOld = Matrix4.Identity;
-
-                    m4_globalMatOld = ((IHasTransform)po_child).Transform.GlobalMatrix;
+                    Matrix4 m4_globalMatOld = ((IHasTransform)po_child).Transform.GlobalMatrix;
 
                     b_ret = (Station.ActiveStation.Attachments.FirstOrDefault(a => a.AttachmentChild == po_child)?.AttachmentParent as IAttachableParent)?.Detach(po_child) ?? false;
                     ((IHasTransform)po_child).Transform.GlobalMatrix = m4_globalMatOld;
