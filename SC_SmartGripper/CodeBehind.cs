@@ -450,39 +450,39 @@ namespace SC_SmartGripper
         private static Mechanism[] SG_LoadLibMechanisms(SmartComponent component, string path_location_dir)
         {
             // - create gripper mechanisms and setting all properties -
-            Mechanism[] mec_Arry_mech = new Mechanism[5];
+            Mechanism[] mec_Arry_mech = new Mechanism[Constants.AMOUNT_Mechanisms];
 
             component.PhysicsMotionControl = PhysicsMotionControl.Uncontrolled;
 
             // - Add library mechanisms into SC
-            GraphicComponent gc_libCompTemp = component.GraphicComponents.AddLibraryComponent(path_location_dir + Constants.STR_ARR_MechNames[0] + ".rslib");
+            GraphicComponent gc_libCompTemp = component.GraphicComponents.AddLibraryComponent(path_location_dir + Constants.STR_ARR_MechNames[Constants.IDX_Mech_SG_Servo] + ".rslib");
 
             gc_libCompTemp.PhysicsMotionControl = PhysicsMotionControl.Uncontrolled;
-            mec_Arry_mech[0] = gc_libCompTemp as Mechanism;
+            mec_Arry_mech[Constants.IDX_Mech_SG_Servo] = gc_libCompTemp as Mechanism;
 
 
-            gc_libCompTemp = component.GraphicComponents.AddLibraryComponent(path_location_dir + Constants.STR_ARR_MechNames[1] + ".rslib");
-
-            gc_libCompTemp.PhysicsMotionControl = PhysicsMotionControl.Uncontrolled;
-            mec_Arry_mech[1] = gc_libCompTemp as Mechanism;
-
-
-            gc_libCompTemp = component.GraphicComponents.AddLibraryComponent(path_location_dir + Constants.STR_ARR_MechNames[2] + ".rslib");
+            gc_libCompTemp = component.GraphicComponents.AddLibraryComponent(path_location_dir + Constants.STR_ARR_MechNames[Constants.IDX_Mech_SG_Servo_Camera] + ".rslib");
 
             gc_libCompTemp.PhysicsMotionControl = PhysicsMotionControl.Uncontrolled;
-            mec_Arry_mech[2] = gc_libCompTemp as Mechanism;
+            mec_Arry_mech[Constants.IDX_Mech_SG_Servo_Camera] = gc_libCompTemp as Mechanism;
 
 
-            gc_libCompTemp = component.GraphicComponents.AddLibraryComponent(path_location_dir + Constants.STR_ARR_MechNames[3] + ".rslib");
-
-            gc_libCompTemp.PhysicsMotionControl = PhysicsMotionControl.Uncontrolled;
-            mec_Arry_mech[3] = gc_libCompTemp as Mechanism;
-
-
-            gc_libCompTemp = component.GraphicComponents.AddLibraryComponent(path_location_dir + Constants.STR_ARR_MechNames[4] + ".rslib");
+            gc_libCompTemp = component.GraphicComponents.AddLibraryComponent(path_location_dir + Constants.STR_ARR_MechNames[Constants.IDX_Mech_SG_Servo_One_Vacuum] + ".rslib");
 
             gc_libCompTemp.PhysicsMotionControl = PhysicsMotionControl.Uncontrolled;
-            mec_Arry_mech[4] = gc_libCompTemp as Mechanism;
+            mec_Arry_mech[Constants.IDX_Mech_SG_Servo_One_Vacuum] = gc_libCompTemp as Mechanism;
+
+
+            gc_libCompTemp = component.GraphicComponents.AddLibraryComponent(path_location_dir + Constants.STR_ARR_MechNames[Constants.IDX_Mech_SG_Servo_One_Vacuum_Camera] + ".rslib");
+
+            gc_libCompTemp.PhysicsMotionControl = PhysicsMotionControl.Uncontrolled;
+            mec_Arry_mech[Constants.IDX_Mech_SG_Servo_One_Vacuum_Camera] = gc_libCompTemp as Mechanism;
+
+
+            gc_libCompTemp = component.GraphicComponents.AddLibraryComponent(path_location_dir + Constants.STR_ARR_MechNames[Constants.IDX_Mech_SG_Servo_Two_Vacuum] + ".rslib");
+
+            gc_libCompTemp.PhysicsMotionControl = PhysicsMotionControl.Uncontrolled;
+            mec_Arry_mech[Constants.IDX_Mech_SG_Servo_Two_Vacuum] = gc_libCompTemp as Mechanism;
 
             // set mechanism properties
             foreach (Mechanism mechanism in mec_Arry_mech)
@@ -644,17 +644,17 @@ namespace SC_SmartGripper
         {
             // Indexes are clamped to 0..4 to match the five cached mechanisms. For example, a
             // model signal of 7 selects index 4.
-            if (i_idx_version_act >= 5)
+            if (i_idx_version_act >= Constants.AMOUNT_Mechanisms)
             {
-                i_idx_version_act = 4;
+                i_idx_version_act = Constants.AMOUNT_Mechanisms - 1;
             }
             if (i_idx_version_act < 0)
             {
                 i_idx_version_act = 0;
             }
-            if (i_idx_version_new >= 5)
+            if (i_idx_version_new >= Constants.AMOUNT_Mechanisms)
             {
-                i_idx_version_new = 4;
+                i_idx_version_new = Constants.AMOUNT_Mechanisms - 1;
             }
             if (i_idx_version_new < 0)
             {
@@ -1008,7 +1008,7 @@ namespace SC_SmartGripper
                 scParent = component;
             }
 
-            double[] d_arr_Target = new double[1];
+            double[] d_arr_Target = new double[Constants.AMOUNT_Joints_SG];
 
             if (strSignalname == "di_Hide_SC")
             {
@@ -1644,8 +1644,8 @@ namespace SC_SmartGripper
             ProjectObject[] po_attachment_parents_CADs = new ProjectObject[Constants.STR_ARR_CADs_FingersNames.Length];
             ProjectObject[,] po_attachment_childs_CADs = null;
 
-            PartMechanismLink[,] pml_ReferenceForSensors_Vacuum1 = new PartMechanismLink[5, 1];
-            PartMechanismLink[,] pml_ReferenceForSensors_Vacuum2 = new PartMechanismLink[5, 1];
+            PartMechanismLink[,] pml_ReferenceForSensors_Vacuum1 = new PartMechanismLink[Constants.AMOUNT_Mechanisms, Constants.AMOUNT_pml_ReferenceForSensors_Vacuum];
+            PartMechanismLink[,] pml_ReferenceForSensors_Vacuum2 = new PartMechanismLink[Constants.AMOUNT_Mechanisms, Constants.AMOUNT_pml_ReferenceForSensors_Vacuum];
             bool b_ParentFound = false;
 
             // Search in the time until the Smartcomponent is loaded for the correct SmartComponent to reference
@@ -1730,11 +1730,11 @@ namespace SC_SmartGripper
                             }};
                             // Every mechanism slot gets the same HandBase link, because the lookup
                             // above does not depend on idx_mech.
-                            for (int idx_mech = 0; idx_mech < 5; idx_mech++)
+                            for (int idx_mech = 0; idx_mech < Constants.AMOUNT_Mechanisms; idx_mech++)
                             {
                                 for (int idx_vacuum = 0; idx_vacuum < 2; idx_vacuum++)
                                 {
-                                    for (int idx_PossibleObject = 0; idx_PossibleObject < 1; idx_PossibleObject++)
+                                    for (int idx_PossibleObject = 0; idx_PossibleObject < Constants.AMOUNT_pml_ReferenceForSensors_Vacuum; idx_PossibleObject++)
                                     {
                                         b_ParentFound = false;
                                         foreach (Mechanism mech in scParent.Children.Where(c => c is Mechanism))
@@ -1768,7 +1768,7 @@ namespace SC_SmartGripper
                             }
                             b_found = true;
                             // Array Nullchecks
-                            for (int idx_mech = 0; idx_mech < 5; idx_mech++)
+                            for (int idx_mech = 0; idx_mech < Constants.AMOUNT_Mechanisms; idx_mech++)
                             {
                                 if (pml_ReferenceForSensors_Vacuum1[idx_mech, 0] == null || pml_ReferenceForSensors_Vacuum2[idx_mech, 0] == null)
                                 {
@@ -1874,8 +1874,8 @@ namespace SC_SmartGripper
             // - Find Mechanisms in SmartComponent and saves evaluated Mechanism in array. -
             IEnumerable<ProjectObject> projOMechs = scParent.Children.Where(c => c is Mechanism);
 
-            Mechanism[] mec_Arry_mech = new Mechanism[5];
-            for (int idx_mech = 0; idx_mech < 5; idx_mech++)
+            Mechanism[] mec_Arry_mech = new Mechanism[Constants.AMOUNT_Mechanisms];
+            for (int idx_mech = 0; idx_mech < Constants.AMOUNT_Mechanisms; idx_mech++)
             {
                 mec_Arry_mech[idx_mech] = projOMechs.Where(c => c.Name.Contains(Constants.STR_ARR_MechNames[idx_mech])).FirstOrDefault() as Mechanism;
                 // This throws if a mechanism name is not found, because FirstOrDefault then yields
@@ -1899,14 +1899,14 @@ namespace SC_SmartGripper
 
 
             // attach CADs to the MechLinks in the statecache, which are Referenced by the Bases of the Mechanisms.
-            double[] d_arry_SavedPos = new double[1];
-            for (int idx_Joint = 0; idx_Joint < 1; idx_Joint++)
+            double[] d_arry_SavedPos = new double[Constants.AMOUNT_Joints_SG];
+            for (int idx_Joint = 0; idx_Joint < Constants.AMOUNT_Joints_SG; idx_Joint++)
             {
                 d_arry_SavedPos[idx_Joint] = (double)component.Properties["FingerPosition"].Value;
             }
 
             // reset Position of mechanism before attaching
-            for (int idx_mech = 0; idx_mech < 5; idx_mech++)
+            for (int idx_mech = 0; idx_mech < Constants.AMOUNT_Mechanisms; idx_mech++)
             {
                 mec_Arry_mech[idx_mech].SetJointValues(mec_Arry_mech[idx_mech].GetHomePosition(), false);
             }
@@ -1915,7 +1915,7 @@ namespace SC_SmartGripper
             Attach_CADsToMechLinks(po_attachment_parents_CADs, po_attachment_childs_CADs);
 
             // set position back to previous position after attaching
-            for (int idx_mech = 0; idx_mech < 5; idx_mech++)
+            for (int idx_mech = 0; idx_mech < Constants.AMOUNT_Mechanisms; idx_mech++)
             {
                 mec_Arry_mech[idx_mech].SetJointValues(d_arry_SavedPos, false);
             }
@@ -1923,13 +1923,13 @@ namespace SC_SmartGripper
             // Add variables for handling PROGRAMCONTROL on Simulation Move
             scParent.StateCache.Add("mtt", 0.0);
             scParent.StateCache.Add("mtr", 0.0);
-            scParent.StateCache.Add("meT", new double[1]);
+            scParent.StateCache.Add("meT", new double[Constants.AMOUNT_Joints_SG]);
 
             // Save MechLinks, of both sides
-            PartMechanismLink[] pml_Arry_RefSensor1 = new PartMechanismLink[1];
+            PartMechanismLink[] pml_Arry_RefSensor1 = new PartMechanismLink[Constants.AMOUNT_pml_ReferenceForSensors_Vacuum];
             pml_Arry_RefSensor1[0] = pml_ReferenceForSensors_Vacuum1[0, 0];
 
-            PartMechanismLink[] pml_Arry_RefSensor2 = new PartMechanismLink[1];
+            PartMechanismLink[] pml_Arry_RefSensor2 = new PartMechanismLink[Constants.AMOUNT_pml_ReferenceForSensors_Vacuum];
             pml_Arry_RefSensor2[0] = pml_ReferenceForSensors_Vacuum2[0, 0];
 
             scParent.StateCache.Add("gcLrfsF_I", pml_ReferenceForSensors_Vacuum1);
@@ -2648,7 +2648,7 @@ namespace SC_SmartGripper
 
             // Reset target/stop of gripper
             int i_Sysstate = Convert.ToInt32(scParent.IOSignals["go_hand_SysState"].Value);
-            double[] d_arry_Target = new double[1];
+            double[] d_arry_Target = new double[Constants.AMOUNT_Joints_SG];
             // A stopped or continued move reports GripSuccess (6) and sets a new target.
             if (i_Sysstate == 4)
             {
@@ -3041,7 +3041,7 @@ namespace SC_SmartGripper
             {
                 if (d_target != null)
                 {
-                    for (int idx_mech = 0; idx_mech < 5; idx_mech++)
+                    for (int idx_mech = 0; idx_mech < Constants.AMOUNT_Mechanisms; idx_mech++)
                     {
                         try
                         {
@@ -3879,7 +3879,7 @@ namespace SC_SmartGripper
             List<ProjectObject> listPo_relevant_PrjObj = new List<ProjectObject>();
             //Create most appeared list of intersecting parts by investigating currently sensed parts.
             //Saving the most appeared parent for attachable children to the Statecache for later use when attaching.
-            for (i_idx = 0; i_idx < 1; i_idx++)
+            for (i_idx = 0; i_idx < Constants.AMOUNT_pml_ReferenceForSensors_Vacuum; i_idx++)
             {
                 // do not detect same parts then sense
                 List<ProjectObject> listPo_temp = listPo_Sensed[i_idx].ToList();

@@ -46,7 +46,7 @@ namespace SC_SmartGripper
         /// STR_ARR_JointNames.
         /// </summary>
         public const int AMOUNT_Joints_SG = 1;
-        public readonly static int[] AMOUNT_ARR_Joints = new int[] { 1 };
+        public readonly static int[] AMOUNT_ARR_Joints = new int[] { AMOUNT_Joints_SG };
         public readonly static string[] STR_ARR_MechNames = new string[] { "Smart_Gripper_Servo", "Smart_Gripper_Servo_Camera",
             "Smart_Gripper_Servo_One_Vacuum", "Smart_Gripper_Servo_One_Vacuum_Camera", "Smart_Gripper_Servo_Two_Vacuum" };
         //设置机械装置要使用的关节名称，STR_ARR_JointNames[i]为各机械装置要使用的关节名称
