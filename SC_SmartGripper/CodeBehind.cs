@@ -106,15 +106,15 @@ namespace SC_SmartGripper
         /// Method to get the Location of the assembly Virtual_SmartGripper_AddIn, 
         /// to get DirectoryName with ProjectContent files from where the Assembly assessed.
         /// Return empty string if nothing found, if found returns the directory path with a trailing separator,
-        /// checked against the sub paths str_SubPath_LibComponents and str_SubPath_CAD.
+        /// checked against the sub paths str_SubPath_Mechanism and str_SubPath_CAD.
         /// </summary>
         /// <param name="component"></param>
         /// <returns></returns>
         private static string Get_DirPathOf_ProjectContent(SmartComponent component)
         {
             string str_DirectoryNamePath = "";
-            string str_SubPath_LibComponents = Path.DirectorySeparatorChar + Constants.STR_SUBPATH_LibComponents + Constants.STR_SUBPATH_Mechanism;
-            string str_SubPath_CAD = Path.DirectorySeparatorChar + Constants.STR_SUBPATH_LibComponents + Constants.STR_SUBPATH_CAD;
+            string str_SubPath_Mechanism = Path.DirectorySeparatorChar + Constants.STR_SUBPATH_AddIn + Constants.STR_SUBPATH_Mechanism;
+            string str_SubPath_CAD = Path.DirectorySeparatorChar + Constants.STR_SUBPATH_AddIn + Constants.STR_SUBPATH_CAD;
             string AddInName = "Virtual_SmartGripper_AddIn";
             Assembly objAssembly = GetAssemblyByName(AddInName);
             Assembly objAssembly_DEV = GetAssemblyByName("SC_SmartGripper");
@@ -156,7 +156,7 @@ namespace SC_SmartGripper
             // assembly folder is tried instead.
             if (
                 !Directory.Exists(str_DirectoryNamePath) || 
-                !(Directory.Exists(str_DirectoryNamePath + str_SubPath_LibComponents) && Directory.Exists(str_DirectoryNamePath + str_SubPath_CAD))
+                !(Directory.Exists(str_DirectoryNamePath + str_SubPath_Mechanism) && Directory.Exists(str_DirectoryNamePath + str_SubPath_CAD))
                 )
             {
                 if (objAssembly_DEV != null)
@@ -167,7 +167,7 @@ namespace SC_SmartGripper
                     {
                         str_DirectoryNamePath = Path.GetFullPath(Path.Combine(new string[] { Path.GetDirectoryName(str_DirectoryNamePath) }));
 
-                        if (Directory.Exists(str_DirectoryNamePath) && (Directory.Exists(str_DirectoryNamePath + str_SubPath_LibComponents) && Directory.Exists(str_DirectoryNamePath + str_SubPath_CAD)))
+                        if (Directory.Exists(str_DirectoryNamePath) && (Directory.Exists(str_DirectoryNamePath + str_SubPath_Mechanism) && Directory.Exists(str_DirectoryNamePath + str_SubPath_CAD)))
                         {
                             Logger.AddMessage(
                                 new LogMessage(component.Name + "-> Using Content from DEV folder.", LogMessageSeverity.Warning)
@@ -177,7 +177,7 @@ namespace SC_SmartGripper
                 }
             }
             // An empty return tells SC_Initialization to stop before loading anything.
-            if (!Directory.Exists(str_DirectoryNamePath) || !(Directory.Exists(str_DirectoryNamePath + str_SubPath_LibComponents) && Directory.Exists(str_DirectoryNamePath + str_SubPath_CAD)))
+            if (!Directory.Exists(str_DirectoryNamePath) || !(Directory.Exists(str_DirectoryNamePath + str_SubPath_Mechanism) && Directory.Exists(str_DirectoryNamePath + str_SubPath_CAD)))
             {
                 SG_msg_warning_ContentNotFound(component.Name);
                 return "";
@@ -345,12 +345,12 @@ namespace SC_SmartGripper
             // -- Load Libary, Set Properties -- (not thread safe)
 
 
-            Mechanism[] mec_Arry_mech = SG_LoadLibMechanisms(component, str_DirPathOf_ProjectContent_LOCAL + Constants.STR_SUBPATH_LibComponents + Constants.STR_SUBPATH_Mechanism);
+            Mechanism[] mec_Arry_mech = SG_LoadLibMechanisms(component, str_DirPathOf_ProjectContent_LOCAL + Constants.STR_SUBPATH_AddIn + Constants.STR_SUBPATH_Mechanism);
             // The library mechanisms are cached under "meA" right away. Initialize_SC later
             // replaces them with the ones found in scParent.
             component.StateCache.Add("meA", mec_Arry_mech);
 
-            HM_LoadLibCADs(component, str_DirPathOf_ProjectContent_LOCAL + Constants.STR_SUBPATH_LibComponents + Constants.STR_SUBPATH_CAD);
+            HM_LoadLibCADs(component, str_DirPathOf_ProjectContent_LOCAL + Constants.STR_SUBPATH_AddIn + Constants.STR_SUBPATH_CAD);
 
             // Use base OnLoad method for ReInitialization of LocalVariables
             base.OnLoad(component);
@@ -2101,11 +2101,11 @@ namespace SC_SmartGripper
             {
                 return;
             }
-            SmartComponent cc_scParent = component;
+            SmartComponent sc_LinkedComponent = component;
             SmartComponent scParent = Get_scParent_from_component(component);
             if (scParent == null)
             {
-                cc_scParent = Get_component_from_scParent(component);
+                sc_LinkedComponent = Get_component_from_scParent(component);
                 scParent = component;
             }
 
@@ -2126,9 +2126,9 @@ namespace SC_SmartGripper
             }
 
             // Clear Statecache to reset conditions from loading now
-            if (cc_scParent != null)
+            if (sc_LinkedComponent != null)
             {
-                cc_scParent.StateCache.Clear();
+                sc_LinkedComponent.StateCache.Clear();
             }
             scParent.StateCache.Clear();
 

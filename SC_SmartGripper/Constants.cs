@@ -25,10 +25,9 @@ namespace SC_SmartGripper
         public const string STR_SC_NAME = "SC_SmartGripper";
         /// <summary>
         /// Each subpath ends with the platform separator so a file name can be appended directly.
-        /// The trailing empty strings add nothing.
         /// </summary>
-        public readonly static string STR_SUBPATH_LibComponents = "RobotStudio" + Path.DirectorySeparatorChar + "Add-In" + Path.DirectorySeparatorChar + "",
-            STR_SUBPATH_RAPID = @"RAPID" + Path.DirectorySeparatorChar +@"",
+        public readonly static string STR_SUBPATH_AddIn = "RobotStudio" + Path.DirectorySeparatorChar + "Add-In" + Path.DirectorySeparatorChar,
+            STR_SUBPATH_RAPID = @"RAPID" + Path.DirectorySeparatorChar,
             STR_SUBPATH_Mechanism = @"Mechanism" + Path.DirectorySeparatorChar;
         public readonly static string STR_SUBPATH_CAD = @"CAD" + Path.DirectorySeparatorChar;
 
