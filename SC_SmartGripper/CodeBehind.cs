@@ -945,17 +945,17 @@ namespace SC_SmartGripper
             if (d_arr_Target == null)
             {
                 // Handle gripping Event end, and restore old state of SysState
-                if (Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == 15 || // gi_hand_CmdGripper = CmdGrip1Calib
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == 16 || // gi_hand_CmdGripper = CmdGrip2Calib
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == 8 || // CmdGrip1Step
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == 7) // CmdGrip1Basic
+                if (Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == Constants.IDX_REF_SIGSUB_CMD_di_AGILEGRIPINWARD || // gi_hand_CmdGripper = CmdGrip1Calib
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == Constants.IDX_REF_SIGSUB_CMD_di_AGILEGRIPOUTWARD || // gi_hand_CmdGripper = CmdGrip2Calib
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == Constants.IDX_REF_SIGSUB_CMD_di_FORCINGINWARDOUT || // CmdGrip1Step
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == Constants.IDX_REF_SIGSUB_CMD_di_FORCINGOUTWARDIN) // CmdGrip1Basic
                 {
-                    scParent.IOSignals["go_hand_SysState"].Value = 9;
+                    scParent.IOSignals["go_hand_SysState"].Value = Constants.IDX_REF_SIGSUB_STATE_do_KEEPOBJECT;
                 }
-                if (Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == 3 || // CmdGrip1Max
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == 4) // CmdGrip1Min
+                if (Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == Constants.IDX_REF_SIGSUB_CMD_di_FREEMOVETOMAXPOS || // CmdGrip1Max
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) == Constants.IDX_REF_SIGSUB_CMD_di_FREEMOVETOMINPOS) // CmdGrip1Min
                 {
-                    scParent.IOSignals["go_hand_SysState"].Value = 6; // GripSuccess
+                    scParent.IOSignals["go_hand_SysState"].Value = Constants.IDX_REF_SIGSUB_STATE_do_ACTIONCOMPLETED; // GripSuccess
                 }
             }
         }
@@ -1114,63 +1114,63 @@ namespace SC_SmartGripper
                 {
                     SG_SetNewMechTarget(scParent, null);
                 }
-                else if (i_signalValue == 2) // CmdHome
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_JOGCLOSE) // CmdHome
                 {
                     // Targets 0 and 0.025 are the two joint ends that the commands in this branch
                     // drive to.
                     d_arr_Target[0] = 0;
                     SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
-                else if (i_signalValue == 1) // CmdRelease
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_JOGOPEN) // CmdRelease
                 {
                     d_arr_Target[0] = 0.025;
                     SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
-                else if (i_signalValue == 15) // CmdGrip1Calib
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_AGILEGRIPINWARD) // CmdGrip1Calib
                 {
                     // calibrate at home position
                     d_arr_Target[0] = 0;
                     SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
-                else if (i_signalValue == 16) // CmdGrip2Calib
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_AGILEGRIPOUTWARD) // CmdGrip2Calib
                 {
                     // calibrate at release position
                     d_arr_Target[0] = 0.025;
                     SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
-                else if (i_signalValue == 5) // CmdStop
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_GRIPOUTWARDIN) // CmdStop
                 {
                     // Stop and continue only set SysState; the movement changes in the
                     // go_hand_SysState branch.
-                    scParent.IOSignals["go_hand_SysState"].Value = 4;
+                    scParent.IOSignals["go_hand_SysState"].Value = Constants.IDX_REF_SIGSUB_STATE_do_GRIPMOVEOUTWARDIN;
                 }
-                else if (i_signalValue == 6) // CmdCont
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_GRIPINWARDOUT) // CmdCont
                 {
-                    scParent.IOSignals["go_hand_SysState"].Value = 5;
+                    scParent.IOSignals["go_hand_SysState"].Value = Constants.IDX_REF_SIGSUB_STATE_do_GRIPMOVEINWARDOUT;
                 }
-                else if (i_signalValue == 7) // CmdGrip1Basic
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_FORCINGOUTWARDIN) // CmdGrip1Basic
                 {
                     d_arr_Target[0] = 0;
                     SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
-                else if (i_signalValue == 8) // CmdGrip1Step
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_FORCINGINWARDOUT) // CmdGrip1Step
                 {
                     d_arr_Target[0] = 0.025;
                     SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
-                else if (i_signalValue == 4) // CmdGrip1Min
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_FREEMOVETOMINPOS) // CmdGrip1Min
                 {
                     // The min position signal uses the same 0.0001 scale and is offset by
                     // Calibrated_Zero. For example, 100 with zero 0.002 gives a target of 0.012.
                     d_arr_Target[0] = Convert.ToInt32(scParent.IOSignals["gi_hand_MinPosition"].Value) * 0.0001 + (double)scParent.Properties["Calibrated_Zero"].Value;
                     SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
-                else if (i_signalValue == 3) // CmdGrip1Max
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_FREEMOVETOMAXPOS) // CmdGrip1Max
                 {
                     d_arr_Target[0] = Convert.ToInt32(scParent.IOSignals["gi_hand_MaxPosition"].Value) * 0.0001 + (double)scParent.Properties["Calibrated_Zero"].Value;
                     SG_SetNewMechTarget(scParent, d_arr_Target);
                 }
-                else if (i_signalValue == 11 || i_signalValue == 20) // CmdReset, CmdReCalib
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_GOTOCALIBRATION || i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_GCALIBRATION) // CmdReset, CmdReCalib
                 {
                     // reset target and calibrate position of gripper
                     SG_SetNewMechTarget(scParent, null);
@@ -1187,28 +1187,28 @@ namespace SC_SmartGripper
                             scParent.IOSignals["go_hand_ActualPosition"].Value = 0;
                         }
                     }
-                    scParent.IOSignals["go_hand_SysState"].Value = 6;
+                    scParent.IOSignals["go_hand_SysState"].Value = Constants.IDX_REF_SIGSUB_STATE_do_ACTIONCOMPLETED;
                 }
-                else if (i_signalValue == 10) // CmdResetKeepCalib
+                else if (i_signalValue == Constants.IDX_REF_SIGSUB_CMD_di_GOTOREADY) // CmdResetKeepCalib
                 {
                     // reset target of gripper
                     SG_SetNewMechTarget(scParent, null);
                     // setting sysstate to ready
-                    scParent.IOSignals["go_hand_SysState"].Value = 0;
+                    scParent.IOSignals["go_hand_SysState"].Value = Constants.IDX_REF_SIGSUB_STATE_do_READY;
                 }
             }
             else if (strSignalname == "go_hand_SysState")
             {
-                if (i_signalValue != 0) // Ready
+                if (i_signalValue != Constants.IDX_REF_SIGSUB_STATE_do_READY) // Ready
                 {
                     // Update Gripper model, if SysState = Stop / Cont
-                    if (i_signalValue == 4) // Stop
+                    if (i_signalValue == Constants.IDX_REF_SIGSUB_STATE_do_GRIPMOVEOUTWARDIN) // Stop
                     {
                         d_arr_Target[0] = 0;
                         // Update gripper model during pull back after stop, because it stops in the middle.
                         SG_SetNewMechTarget(scParent, d_arr_Target);
                     }
-                    else if (i_signalValue == 5) // Cont
+                    else if (i_signalValue == Constants.IDX_REF_SIGSUB_STATE_do_GRIPMOVEINWARDOUT) // Cont
                     {
                         d_arr_Target[0] = 0.025;
                         // Update gripper model during rampup after stop, because it stops in the middle.
@@ -2650,15 +2650,15 @@ namespace SC_SmartGripper
             int i_Sysstate = Convert.ToInt32(scParent.IOSignals["go_hand_SysState"].Value);
             double[] d_arry_Target = new double[Constants.AMOUNT_Joints_SG];
             // A stopped or continued move reports GripSuccess (6) and sets a new target.
-            if (i_Sysstate == 4)
+            if (i_Sysstate == Constants.IDX_REF_SIGSUB_STATE_do_GRIPMOVEOUTWARDIN)
             {
-                scParent.IOSignals["go_hand_SysState"].Value = 6; // GripSuccess Updates physical button Foci
+                scParent.IOSignals["go_hand_SysState"].Value = Constants.IDX_REF_SIGSUB_STATE_do_ACTIONCOMPLETED; // GripSuccess Updates physical button Foci
                 d_arry_Target[0] = 0; // Set back to idle
                 SG_SetNewMechTarget(scParent, d_arry_Target);
             }
-            else if (i_Sysstate == 5)
+            else if (i_Sysstate == Constants.IDX_REF_SIGSUB_STATE_do_GRIPMOVEINWARDOUT)
             {
-                scParent.IOSignals["go_hand_SysState"].Value = 6; // GripSuccess Updates physical button Foci
+                scParent.IOSignals["go_hand_SysState"].Value = Constants.IDX_REF_SIGSUB_STATE_do_ACTIONCOMPLETED; // GripSuccess Updates physical button Foci
                 d_arry_Target[0] = 0.025; // Set back to idle
                 SG_SetNewMechTarget(scParent, d_arry_Target);
             }
@@ -2830,14 +2830,14 @@ namespace SC_SmartGripper
             {
                 // if CmdGrip1Hard = 15 || CmdGrip2Hard = 16 || CmdGrip1Basic = 7 CmdGrip1Step = 8
                 // CmdHome = 2 || CmdRelease = 1 || CmdGrip1Min = 4 || CmdGrip1Max = 3
-                if (Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != 15 &&
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != 16 &&
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != 8 &&
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != 7 &&
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != 2 &&
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != 1 &&
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != 4 &&
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != 3)
+                if (Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != Constants.IDX_REF_SIGSUB_CMD_di_AGILEGRIPINWARD &&
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != Constants.IDX_REF_SIGSUB_CMD_di_AGILEGRIPOUTWARD &&
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != Constants.IDX_REF_SIGSUB_CMD_di_FORCINGINWARDOUT &&
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != Constants.IDX_REF_SIGSUB_CMD_di_FORCINGOUTWARDIN &&
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != Constants.IDX_REF_SIGSUB_CMD_di_JOGCLOSE &&
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != Constants.IDX_REF_SIGSUB_CMD_di_JOGOPEN &&
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != Constants.IDX_REF_SIGSUB_CMD_di_FREEMOVETOMINPOS &&
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != Constants.IDX_REF_SIGSUB_CMD_di_FREEMOVETOMAXPOS)
                 {
                     b_Attach = false;
                 }
@@ -3606,7 +3606,7 @@ namespace SC_SmartGripper
             {
                 try
                 {
-                    scParent.IOSignals["go_hand_SysState"].Value = 0;
+                    scParent.IOSignals["go_hand_SysState"].Value = Constants.IDX_REF_SIGSUB_STATE_do_READY;
                     scParent.IOSignals["do_hand_StatusCalibrated"].Value = 0;
 
                     scParent.IOSignals["go_hand_ActualSpeed"].Value = 0;
@@ -4247,8 +4247,8 @@ namespace SC_SmartGripper
                 // Set output signal to "sended_activation/gripped"
                 scParent.Properties["Attach_detected_object_to_Fingers_or_Detach"].Value = true;
                 // gi_hand_CmdGripper = CmdGrip1Min or CmdGrip1Max = 4,3 dont use null on those gripper models
-                if (Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != 4 &&
-                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != 3)
+                if (Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != Constants.IDX_REF_SIGSUB_CMD_di_FREEMOVETOMINPOS &&
+                    Convert.ToInt32(scParent.IOSignals["gi_hand_CmdGripper"].Value) != Constants.IDX_REF_SIGSUB_CMD_di_FREEMOVETOMAXPOS)
                 {
                     SG_SetNewMechTarget(scParent, null);
                 }

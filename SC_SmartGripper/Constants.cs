@@ -90,10 +90,9 @@ namespace SC_SmartGripper
             STR_REF_SIGNAL_go_hand_ActualPressure2 = "go_hand_ActualPressure2";
 
         /// <summary>
-        /// Bit numbers inside the command group signal gi_hand_CmdGripper, not signal values. The
-        /// numbering has gaps and is not sorted (20 comes before 15 and 16), so each constant has
-        /// to be read by its own value. Two commands sharing a number would become
-        /// indistinguishable.
+        /// Command values of the group signal gi_hand_CmdGripper. The numbering has gaps and is not
+        /// sorted (20 comes before 15 and 16), so each constant has to be read by its own value.
+        /// Two commands sharing a number would become indistinguishable.
         /// </summary>
         public const int IDX_REF_SIGSUB_CMD_di_JOGOPEN = 1,
             IDX_REF_SIGSUB_CMD_di_JOGCLOSE = 2,
@@ -110,8 +109,7 @@ namespace SC_SmartGripper
             IDX_REF_SIGSUB_CMD_di_AGILEGRIPOUTWARD = 16;
 
         /// <summary>
-        /// Bit numbers inside the status group signal go_hand_SysState. For example, READY together
-        /// with ACTIONCOMPLETED gives 2^0 + 2^6 = 65.
+        /// State values of the group signal go_hand_SysState.
         /// </summary>
         public const int IDX_REF_SIGSUB_STATE_do_READY = 0,
             IDX_REF_SIGSUB_STATE_do_ERROR = 1,
