@@ -67,18 +67,18 @@ namespace Virtual_SmartGripper_AddIn
         {
 
             string str_DirPath;
-            string str_SubPathOutIn_Content, str_SubPathIn_Content;
+            string str_SubPath_Mechanism, str_SubPath_CAD;
 
-            str_SubPathOutIn_Content = Path.DirectorySeparatorChar + Constants.STR_SUBPATH_AddIn + Constants.STR_SUBPATH_Mechanism;
-            str_SubPathIn_Content = Path.DirectorySeparatorChar + Constants.STR_SUBPATH_AddIn + Constants.STR_SUBPATH_CAD;
+            str_SubPath_Mechanism = Path.DirectorySeparatorChar + Constants.STR_SUBPATH_AddIn + Constants.STR_SUBPATH_Mechanism;
+            str_SubPath_CAD = Path.DirectorySeparatorChar + Constants.STR_SUBPATH_AddIn + Constants.STR_SUBPATH_CAD;
 
             // --> let's first check if the last location is still valid!!
             str_DirPath = str_DirPathOf_ProjectContent;
             // The cached path from an earlier click is reused only if it and both content
             // subfolders still exist; an empty cache fails the first check and starts the search.
             if ((Directory.Exists(str_DirPath) == false)
-                || (Directory.Exists(str_DirPath + str_SubPathOutIn_Content) == false)
-                || (Directory.Exists(str_DirPath + str_SubPathIn_Content) == false))
+                || (Directory.Exists(str_DirPath + str_SubPath_Mechanism) == false)
+                || (Directory.Exists(str_DirPath + str_SubPath_CAD) == false))
             {
 
                 // -->check in Appdata/ApplicationData
@@ -99,8 +99,8 @@ namespace Virtual_SmartGripper_AddIn
                 // content subfolder, so the first complete location wins: local AppData, roaming
                 // AppData, Program Files, then common application data.
                 if ((Directory.Exists(str_DirPath) == false)
-                    || (Directory.Exists(str_DirPath + str_SubPathOutIn_Content) == false)
-                    || (Directory.Exists(str_DirPath + str_SubPathIn_Content) == false))
+                    || (Directory.Exists(str_DirPath + str_SubPath_Mechanism) == false)
+                    || (Directory.Exists(str_DirPath + str_SubPath_CAD) == false))
                 {
 
                     // --> otherwise check in appdata/roaming (system drive)
@@ -111,8 +111,8 @@ namespace Virtual_SmartGripper_AddIn
                 }
 
                 if ((Directory.Exists(str_DirPath) == false)
-                    || (Directory.Exists(str_DirPath + str_SubPathOutIn_Content) == false)
-                    || (Directory.Exists(str_DirPath + str_SubPathIn_Content) == false))
+                    || (Directory.Exists(str_DirPath + str_SubPath_Mechanism) == false)
+                    || (Directory.Exists(str_DirPath + str_SubPath_CAD) == false))
                 {
 
                     // --> otherwise check in ProgarmFiles
@@ -122,8 +122,8 @@ namespace Virtual_SmartGripper_AddIn
                 }
 
                 if ((Directory.Exists(str_DirPath) == false)
-                   || (Directory.Exists(str_DirPath + str_SubPathOutIn_Content) == false)
-                   || (Directory.Exists(str_DirPath + str_SubPathIn_Content) == false))
+                   || (Directory.Exists(str_DirPath + str_SubPath_Mechanism) == false)
+                   || (Directory.Exists(str_DirPath + str_SubPath_CAD) == false))
                 {
 
                     // --> otherwise check in commonapplicationdata
@@ -135,8 +135,8 @@ namespace Virtual_SmartGripper_AddIn
 
                 // Nothing is cached on failure, so the next click searches all locations again.
                 if ((Directory.Exists(str_DirPath) == false)
-                    || (Directory.Exists(str_DirPath + str_SubPathOutIn_Content) == false)
-                    || (Directory.Exists(str_DirPath + str_SubPathIn_Content) == false))
+                    || (Directory.Exists(str_DirPath + str_SubPath_Mechanism) == false)
+                    || (Directory.Exists(str_DirPath + str_SubPath_CAD) == false))
                 {
 
                     // The message lists only the AppData and Program Files sub paths, not the
