@@ -89,7 +89,7 @@ namespace SmartGripper.Tests
             Assert.Same(mechs[0], a.AttachmentParent.Parent);
             // The idle emulator runs: a command moves the fingers without a simulation.
             Signal(g, "gi_hand_CmdGripper", 1);
-            WaitUntil(() => FingerPosition(g) == 0.025);
+            WaitUntil(() => At(g, 0.025));
             Assert.Equal(0.025, up.Transform.GlobalMatrix.Translation.y, 6);
             Assert.DoesNotContain(Logger.Messages, m => m.Severity == LogMessageSeverity.Error);
         }

@@ -86,6 +86,13 @@ namespace SmartGripper.Tests
 
         public static Mechanism[] Mechanisms(SmartComponent g) => g.GraphicComponents.OfType<Mechanism>().ToArray();
 
+        /// <summary>
+        /// A move has ended at the position: the joints stand on it, and FingerPosition is within the
+        /// 0.00001 that the code-behind leaves it (a move timed by the clock can end that close to it).
+        /// </summary>
+        public static bool At(SmartComponent g, double position) =>
+            Mechanisms(g)[0].GetJointValues()[0] == position && Math.Abs(FingerPosition(g) - position) <= 0.00001;
+
         public static bool Logged(string text) => Logger.Messages.Any(m => m.Text.Contains(text));
 
         public void Dispose()

@@ -173,7 +173,7 @@ namespace SmartGripper.Tests
             // emulator stays paused.
             WaitUntil(() => FingerPosition(g) != stopped);
             Assert.InRange(OnMain(() => FingerPosition(g)), stopped, 0.024);
-            WaitUntil(() => FingerPosition(g) == 0.025 && SignalOf(g, "go_hand_ActualSpeed") == 0);
+            WaitUntil(() => At(g, 0.025) && SignalOf(g, "go_hand_ActualSpeed") == 0);
             Mechanism m = Mechanisms(g)[0];
             EventHandler pause = (s, e) => { if (m.GetJointValues()[0] < 0.02) g.IOSignals["di_EmulateJustDuringSim"].Value = 1; };
             m.JointValuesChanged += pause;
@@ -185,13 +185,13 @@ namespace SmartGripper.Tests
             Assert.Equal(paused, OnMain(() => FingerPosition(g)));
             m.JointValuesChanged -= pause;
             Simulator.Start();
-            StepUntil(() => FingerPosition(g) == 0);
+            StepUntil(() => At(g, 0));
             Simulator.Stop();
             Command(g, 1);
             System.Threading.Thread.Sleep(300);
-            Assert.Equal(0, OnMain(() => FingerPosition(g)));
+            Assert.True(OnMain(() => At(g, 0)));
             Signal(g, "di_EmulateJustDuringSim", 0);
-            WaitUntil(() => FingerPosition(g) == 0.025);
+            WaitUntil(() => At(g, 0.025));
         }
     }
 }

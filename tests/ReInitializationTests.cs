@@ -23,7 +23,7 @@ namespace SmartGripper.Tests
                 System.Threading.Thread.Sleep(300);
                 Assert.Equal(0, FingerPosition(g));
             });
-            WaitUntil(() => FingerPosition(g) == 0.025);
+            WaitUntil(() => At(g, 0.025));
         }
 
         [Fact]
@@ -34,7 +34,7 @@ namespace SmartGripper.Tests
             Property(g, "SmartGripper_Model", "Smart_Gripper_Servo_Camera");
             Property(g, "Version_Fingers", "Long");
             Command(g, 1);
-            WaitUntil(() => FingerPosition(g) == 0.025);
+            WaitUntil(() => At(g, 0.025));
 
             foreach (System.Action change in new System.Action[] { Project.UndoContext.Undo, Project.UndoContext.Redo })
             {
@@ -53,7 +53,7 @@ namespace SmartGripper.Tests
             Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { Handlers(typeof(UndoContext), Project.UndoContext, "Undone"),
                 Handlers(typeof(UndoContext), Project.UndoContext, "Redone"), Handlers(typeof(Project), host.Station, "Saving"), Handlers(typeof(Project), host.Station, "Saved") });
             Command(g, 2);
-            WaitUntil(() => FingerPosition(g) == 0);
+            WaitUntil(() => At(g, 0));
         }
 
         [Fact]
