@@ -15,7 +15,7 @@ using RobotStudio.Services.Modeling;
 namespace SC_SmartGripper
 {
     /// <summary>
-    /// Names shared across the component: models, parts, properties, signals, bit numbers,
+    /// Names shared across the component: models, parts, properties, signals, command and state values,
     /// subfolders and storage keys. A renamed string must still match whatever uses it, since
     /// lookups go by name.
     /// </summary>
