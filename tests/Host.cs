@@ -25,6 +25,9 @@ namespace SmartGripper.Tests
 
         public Host(bool withPackage = true)
         {
+            // The emulator's timer ticks run on pool threads, which wait while the test holds the
+            // main thread; with the pool's few default threads a tick could come a second late.
+            ThreadPool.SetMinThreads(16, 16);
             Logger.Clear();
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Xdg);
             string packages = Path.Combine(Xdg, "ABB", "DistributionPackages");
