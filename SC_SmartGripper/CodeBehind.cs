@@ -165,7 +165,7 @@ namespace SC_SmartGripper
                     str_DirectoryNamePath = objAssembly_DEV.Location;
                     if (str_DirectoryNamePath != "")
                     {
-                        str_DirectoryNamePath = Path.GetFullPath(Path.Combine(new string[] { Path.GetDirectoryName(str_DirectoryNamePath) }));
+                        str_DirectoryNamePath = Path.GetFullPath(Path.GetDirectoryName(str_DirectoryNamePath));
 
                         if (Directory.Exists(str_DirectoryNamePath) && (Directory.Exists(str_DirectoryNamePath + str_SubPath_Mechanism) && Directory.Exists(str_DirectoryNamePath + str_SubPath_CAD)))
                         {
